@@ -1,0 +1,4 @@
+namespace ZALVITIA.events
+{
+	public delegate void FriendsEvent(FriendsEventData eData);
+}

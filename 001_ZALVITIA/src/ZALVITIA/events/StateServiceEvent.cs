@@ -1,0 +1,4 @@
+namespace ZALVITIA.events
+{
+	public delegate void StateServiceEvent(StateServiceEventData eData);
+}

@@ -1,0 +1,124 @@
+using System;
+using UnityEngine;
+using LUFA;
+using LoMReporting;
+
+public class BossScreenThornraxx : BossScreen
+{
+
+	//Layout Vars
+	
+	// Groups~~
+	private ComponentGroup splatHolder;
+	private ComponentGroup splatGraphic;
+	private ComponentGroup nameOneGraphic;
+	
+	
+	//Splat Group Locations ~~
+	private Rect splatHolderRect_CLOSED = new Rect(0, 0, 0, 500);
+	private Rect splatHolderRect_OPEN = new Rect(0, 0, 750, 500);
+	
+	//Splat Location ~~
+	private Rect splatRect = new Rect(0, 0, 750, 500);
+	
+	// First Name Locations ~~
+	private Rect nameOneRect_ONSCREEN = new Rect(18, 350, 249, 45);
+	private Rect nameOneRect_OFFSCREEN = new Rect(753, 350, 249, 45);
+	
+	// Splat Move Out Locations ~~
+	private Rect splatHolder_MOVEOUT = new Rect(0, 0, 0, 500);
+	
+	//Name Move Out Locations ~~
+	private Rect nameOne_MOVEOUT = new Rect(753, 350, 249, 45);
+	
+	//Constructor
+	public BossScreenThornraxx( EScreenType name ) : base( name )
+	{
+	}
+	
+	//Screen constants
+	private static String SCREEN_NAME = "bossScreenThornraxx";
+	private static String SKIN_PATH = "prototypes.screens.heroManager.heroSkin";
+
+	
+	//Initialize the gui components for this screen
+	public override void init()
+	{
+		screenName = SCREEN_NAME;
+		
+		
+		splatHolder = ScriptableObject.CreateInstance(typeof(ComponentGroup)) as ComponentGroup;
+		splatHolder.init("splatHolder", this, splatHolderRect_CLOSED, string.Empty, SKIN_PATH, "blankStyle");
+		addComponentGroup(splatHolder);
+		
+		
+		splatGraphic = ScriptableObject.CreateInstance(typeof(ComponentGroup)) as ComponentGroup;
+		splatGraphic.init("splatGraphic", this, splatRect, string.Empty, SKIN_PATH, "bossNameSplat");
+		splatHolder.addComponentGroup(splatGraphic);
+		
+		nameOneGraphic = ScriptableObject.CreateInstance(typeof(ComponentGroup)) as ComponentGroup;
+		nameOneGraphic.init("nameOneGraphic", this, nameOneRect_OFFSCREEN, string.Empty, SKIN_PATH, "thornraxxName1");
+		addComponentGroup(nameOneGraphic);
+	
+	}
+
+	//hide
+	override public void hideScreen()
+	{
+		moveOut();
+	}
+
+	// Show Screen
+	override public void showScreen()
+	{
+		base.showScreen();
+
+		moveIn();
+	
+	}
+
+
+
+	override public void moveIn()
+	{
+		splatHolder.move(splatHolderRect_OPEN, 10, new ComponentGroup.ReturnFunction(moveNamesIn));
+	}
+	
+	override public void moveOut()
+	{
+		nameOneGraphic.move(nameOne_MOVEOUT, 30, new ComponentGroup.ReturnFunction(moveSplatOut));
+	}
+	
+	public void moveNamesIn()
+	{
+		nameOneGraphic.move(nameOneRect_ONSCREEN, 15, new ComponentGroup.ReturnFunction(pause));
+	}
+	
+	public void moveSplatOut()
+	{
+		if (Debug.isDebugBuild)
+		{
+			Debug.Log("Thornraxx screen: move splat out");
+		}
+		splatHolder.move(splatHolder_MOVEOUT, 20, new ComponentGroup.ReturnFunction(navigate));
+	}
+
+	
+	
+	///////////////////////////////////////////////////////////////////////////
+
+	private void navigate()
+	{
+		
+		if (Debug.isDebugBuild)
+		{
+			Debug.Log( "Boss Screen complete" );
+		}
+		
+		FacadeManager.screenFacade.showScreen(EScreenType.HUD_SCREEN);
+		FacadeManager.Instance.publicDispatchEvent("CommonGame.resumeAfterBossScreen");
+		
+		base.hideScreen();
+	}
+	
+}

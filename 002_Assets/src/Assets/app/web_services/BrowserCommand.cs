@@ -1,0 +1,7 @@
+public class BrowserCommand : TreeItem
+{
+	public BrowserCommand()
+        : base()
+    {
+    }
+}

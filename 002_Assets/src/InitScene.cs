@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class InitScene : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GameItem_TrailHandler : GameItem {
+
+	public GameItem_TrailHandler() {}
+}
