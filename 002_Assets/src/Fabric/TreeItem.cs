@@ -562,7 +562,7 @@ public class TreeItem {
 		if (eventPath.Length == 0) return;
 		eventPath = "events." + eventPath;
 		string[] ids = eventPath.Split(new char[]{'.'});
-		eventPath = eventPath.Replace("." + ids[ids.Length-1], string.Empty);
+		eventPath = eventPath.Substring(0, eventPath.LastIndexOf('.'));
 		string branchId = ids[ids.Length-1];
 		TreeItem target = FacadeManager.Instance.getItem(eventPath);
 		

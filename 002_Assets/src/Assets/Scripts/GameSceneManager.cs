@@ -295,7 +295,7 @@ public class GameSceneManager : TreeItem
     {
         if (currentLevelAssetBundle != null)
         {
-            Instantiate(currentLevelAssetBundle.mainAsset);
+            UnityEngine.Object.Instantiate(currentLevelAssetBundle.mainAsset);
 
             LightmapData[] lightmapData = new LightmapData[LightmapSettings.lightmaps.Length];
             int i = 0;
@@ -745,7 +745,7 @@ public class GameSceneManager : TreeItem
 
     public void pauseAllPickups()
     {
-        currentPausedPickups = (GameItem_Pickup[])FindObjectsOfType(typeof(GameItem_Pickup));
+        currentPausedPickups = (GameItem_Pickup[])UnityEngine.Object.FindObjectsOfType(typeof(GameItem_Pickup));
         foreach (GameItem_Pickup item in currentPausedPickups)
         {
             item.PauseTimeout();

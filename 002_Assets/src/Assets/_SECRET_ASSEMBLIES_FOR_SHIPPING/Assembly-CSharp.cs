@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 
-using LUFShared;
 
 public class CutScene : TreeItem
 {

@@ -150,7 +150,7 @@ public class EnterCodeScreen : ScreenSuperclass {
 
         Playtomic.Log.CustomMetric("Code submitted", "Code Entry");
         UnityAnalytics.Instance.Custom("Code Entry", "Code submitted");
-        FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.incrementInt("codesEntered");
+        FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.incrementInt("codesEntered", 1);
 
         if (isTutorial) {
             heroPointsRedeemed = TUTORIAL_HP_AMMOUNT;
@@ -191,7 +191,7 @@ public class EnterCodeScreen : ScreenSuperclass {
 
         Playtomic.Log.CustomMetric("Code entry valid", "Code Entry");
         UnityAnalytics.Instance.Custom("Code Entry", "Code entry valid");
-        FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.incrementInt("codesEntered");
+        FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.incrementInt("codesEntered", 1);
         heroPointsRedeemed = hPF.currentHeroPoints - heroPointsPriorToCodeValidation;
         navigation = "HP";
         moveOut();

@@ -326,7 +326,7 @@ public class GameItem_JawBlade : BossController, IProjectileTarget
 		
 		HitByDamage(rockDamage, false);
 		
-		attack.ForceTarget ();
+		attack.ForceTarget (targetable);
     }
     
     void BeingHit ()
@@ -538,7 +538,7 @@ public class GameItem_JawBlade : BossController, IProjectileTarget
     	
     	collider.enabled = true;
     	player.StrafeRequested = false;
-    	attack.ForceTarget ();
+    	attack.ForceTarget (targetable);
     }
     
     void Attacking ()

@@ -1,8 +1,6 @@
-using LUFA.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LUFA;
 using UnityEngine;
 
 [RequireComponent(typeof(Targetable))]
@@ -776,6 +774,65 @@ public class NPCController : GameItem, ICharacterMetrics, IController, IArmsBear
 		{
 			collisionFlags = controller.Move(movement);
 		}
+	}
+
+	// Moves the living NPC: speed eases towards targetSpeed along its facing (backwards or sideways when asked),
+	// plus gravity and any fling; ground contact stops the fall of NPCs that walk (XZ), not of those that fly or swim (XYZ);
+	// landed is true on the frame it touches down.
+	private void UpdateTargetMovement()
+	{
+		bool wasGrounded = IsGrounded();
+
+		moveSpeed = motionEnabled ? Mathf.Lerp(moveSpeed, targetSpeed, speedSmoothing * Time.deltaTime) : 0f;
+
+		Vector3 direction = moveBackwards ? -moveDirection : moveDirection;
+
+		if (strafeing)
+		{
+			direction = transform.right * strafeDirection * strafeMultiplier;
+		}
+
+		if (!gravityEnabled || (wasGrounded && npcMovement == NPCMovement.XZ))
+		{
+			verticalSpeed = 0f;
+		}
+		else
+		{
+			verticalSpeed -= gravity * Time.deltaTime;
+		}
+
+		if (wasGrounded)
+		{
+			flingVelocity = Vector3.Lerp(flingVelocity, Vector3.zero, 0.5f);
+		}
+
+		Vector3 movement = direction * moveSpeed + flingVelocity + new Vector3(0f, verticalSpeed, 0f);
+		movement *= Time.deltaTime;
+
+		CharacterController controller = GetComponent(typeof(CharacterController)) as CharacterController;
+
+		if (controller == null)
+		{
+			transform.position += movement;
+			collisionFlags = CollisionFlags.None;
+		}
+		else
+		{
+			collisionFlags = controller.Move(movement);
+		}
+
+		landed = !wasGrounded && IsGrounded();
+
+		if (targetFacing == TargetFacing.Fleeing && (collisionFlags & CollisionFlags.Sides) != 0)
+		{
+			fleeHit = true;
+			fleeIntervalTimer = 0f;
+		}
+
+		Vector3 travelled = transform.position - previousPosition;
+		travelled.y = 0f;
+		horizontalSpeed = Time.deltaTime > 0f ? travelled.magnitude / Time.deltaTime : 0f;
+		previousPosition = transform.position;
 	}
 
 	private void ChangeFleeDirection()

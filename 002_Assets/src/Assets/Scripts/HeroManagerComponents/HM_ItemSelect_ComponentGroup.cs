@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using ZALVITIA.Data;
-using ZALVITIA.Exception;
 
 public class HM_ItemSelect_ComponentGroup : AnimatedComponentGroup
 {

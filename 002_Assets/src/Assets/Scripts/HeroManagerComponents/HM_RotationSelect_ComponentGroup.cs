@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZALVITIA.Data;
 
 public class HM_RotationSelect_ComponentGroup : AnimatedComponentGroup
 {

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using LUFA;
-using LoMReporting;
 
 public class BossScreenToxicReapa : BossScreen
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class AnimatedComponentGroup : ScriptableObject{
+public partial class AnimatedComponentGroup : ScriptableObject{
 	public delegate void ReturnFunction();
 	
 	public string name;	

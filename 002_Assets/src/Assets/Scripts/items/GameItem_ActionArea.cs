@@ -53,7 +53,7 @@ using UnityEngine;
 		}
 	
 		private void findPlayer(){
-			TreeItem playerTreeitem = FacadeManager.gameSceneFacade.findPlayer();
+			ThirdPersonController playerTreeitem = FacadeManager.gameSceneFacade.findPlayer();
 			playerSkeletonScript = playerTreeitem.gameObject.GetComponent<GameItem_PlayerSkeleton>();
 			playerTransform = playerSkeletonScript.gameObject.transform;
 			cameraTransform = playerTreeitem.followCamera.camera.transform;

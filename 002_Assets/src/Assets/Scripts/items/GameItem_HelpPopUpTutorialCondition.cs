@@ -14,7 +14,6 @@
 
 using System;
 using UnityEngine;
-using CalvaNex;
 
 
 public class GameItem_HelpPopUpTutorialCondition : GameItem {

@@ -254,7 +254,7 @@ public class HM_ColourOptionSelect_ComponentGroup : AnimatedComponentGroup
 	public override void update()
 	{
 		base.update();
-		if (isVisible && currentState != AnimatedComponentGroup.State.Still)
+		if (isVisible && currentState != EAnimationState.NOT_ANIMATING)
 		{
 			animate();
 		}

@@ -1,5 +1,4 @@
 using System;
-using CalvaNex;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
-using ModestTree.Util;
 
 public class ScreenFacade : TreeItem
 {

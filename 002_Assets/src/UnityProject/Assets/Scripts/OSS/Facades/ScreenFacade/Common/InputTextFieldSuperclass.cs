@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using ModestTree.Util.Debugging;
 using System.Text.RegularExpressions;
-using ModestTree.Util.Collections;
 using UI = UnityEngine;
 
 public class InputTextFieldSuperclass : UI.ScriptableObject

@@ -1,4 +1,3 @@
-using ModestTree.Util.Debugging;
 using UnityEngine;
 using UI = UnityEngine;
 

@@ -571,7 +571,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
 
         // turn to face player
         if (target != null) {
-            UpdatePositionFacing(target.bodyAimPosition);
+            UpdatePositionFacing(target.BodyAimPosition);
         } else {
             UpdatePositionFacing(transform.forward);
         }

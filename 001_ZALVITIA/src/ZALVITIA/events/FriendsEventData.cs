@@ -1,0 +1,6 @@
+namespace ZALVITIA.events
+{
+	public class FriendsEventData
+	{
+	}
+}

@@ -1,0 +1,9 @@
+public enum AIMode
+{
+	None,
+	Idle,
+	Attack,
+	Flee,
+	Furniture,
+	Defend
+}

@@ -1,0 +1,6 @@
+public enum AIWrapMode
+{
+	None,
+	Loop,
+	PingPong
+}

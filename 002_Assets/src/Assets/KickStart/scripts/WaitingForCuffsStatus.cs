@@ -1,0 +1,5 @@
+public enum WaitingForCuffsStatus
+{
+	Waiting,
+	Timeout
+}

@@ -1,0 +1,4 @@
+public interface IMeleeTarget
+{
+	void HitByMeleeAttack(MeleeAttackInfo attackInfo);
+}

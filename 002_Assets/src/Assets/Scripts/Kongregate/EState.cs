@@ -1,0 +1,8 @@
+//Door states
+public enum EState
+{
+	OPEN,
+	CLOSED,
+	OPENING,
+	CLOSING
+}

@@ -1,0 +1,5 @@
+public enum ECompState
+{
+	STATIC,
+	MOVING
+}

@@ -1,0 +1,8 @@
+//The ability an action area asks of the player's hero items
+public enum EActionType
+{
+	JUMP,
+	CLIMB,
+	SHOOT,
+	MELEE
+}

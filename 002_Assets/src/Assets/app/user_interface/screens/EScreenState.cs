@@ -1,0 +1,7 @@
+public enum EScreenState
+{
+	OUT,
+	IN,
+	MOVING_IN,
+	MOVING_OUT
+}

@@ -1,0 +1,4 @@
+//Marks the facade that runs research and development
+public interface IResearchAndDevelopment
+{
+}

@@ -1,0 +1,5 @@
+public enum JumpDirection
+{
+	Vertical,
+	Horizontal
+}

@@ -1,0 +1,6 @@
+public interface IController
+{
+	void EnableController();
+	void DisableController();
+	void DisableController(string param);
+}

@@ -1,0 +1,7 @@
+//Whether a flashing laser is currently in its on or off phase
+public enum FlashState
+{
+	UNSPECIFIED,
+	ON,
+	OFF
+}

@@ -1,0 +1,9 @@
+public enum EBossType
+{
+	BLACK_PHANTOM,
+	THORNRAXX,
+	TOXIC_REAPER,
+	SPLITFACE,
+	JAWBLADE,
+	NOT_SET
+}

@@ -1,0 +1,49 @@
+// Stand-in for the Unity player: builds the boot scene's one object as Unity would load it, a GameObject with
+// KickStart whose xmls are the XML data files and whose allAssets are blank placeholders for the game's art.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class PlayerBoot
+{
+	// the XML data shipped beside the program (copied from the game's KickStart/xml folder)
+	public static string XmlFolder = Path.Combine(AppContext.BaseDirectory, "xml");
+
+	public static KickStart CreateKickStart()
+	{
+		EngineHost.DataPath = XmlFolder;
+		string[] files = Directory.GetFiles(XmlFolder, "*.xml").Where(f => Path.GetFileName(f) != "localisation.xml").OrderBy(f => f).ToArray();
+		GameObject boot = new GameObject("KickStart");
+		KickStart kickStart = boot.AddComponent<KickStart>();
+		kickStart.xmls = files.Select(f => new TextAsset(Path.GetFileNameWithoutExtension(f), File.ReadAllText(f))).ToArray();
+		kickStart.allAssets.Add(Placeholders(files));
+		return kickStart;
+	}
+
+	// one blank asset for each lookUp entry of the data, of the engine type its "asset" attribute names (a GameObject when none)
+	static Object[] Placeholders(string[] files)
+	{
+		List<Object> assets = new List<Object>();
+		foreach (string file in files)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.Load(file);
+			foreach (XmlElement entry in doc.SelectNodes("/lookUp/*"))
+			{
+				string type = entry.GetAttribute("asset");
+				if (type == "") continue;
+				Object asset = type == "GameObject" ? new GameObject(entry.Name)
+					: type == "Texture2D" ? new Texture2D(1, 1)
+					: (Object)Activator.CreateInstance(typeof(Object).Assembly.GetType("UnityEngine." + type));
+				asset.name = entry.Name;
+				Object.DontDestroyOnLoad(asset);
+				assets.Add(asset);
+			}
+		}
+		return assets.ToArray();
+	}
+}
