@@ -1,0 +1,60 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using ZALVITIA.net.stateservice;
+
+namespace GameTests
+{
+	public class BootTests
+	{
+		[Fact]
+		public void KickStartBootsToTheHeroFactoryScreen()
+		{
+			TestGame.Boot();
+			Assert.Contains("Log: XML loading complete.", TestGame.Log);
+			Assert.Contains("Log: KickStart: starting game", TestGame.Log);
+			Assert.True(TestGame.Screen<ScreenSuperclass>(EScreenType.HERO_FACTORY).isVisible);
+			EngineHost.Frame();
+			Assert.Contains(EngineHost.Drawn, r => r.kind == "button" && r.style == "hudPauseBtn");
+			Assert.DoesNotContain(TestGame.Log, line => line.StartsWith("Exception"));
+		}
+
+		[Fact]
+		public void SignedInUserIsKeptFromTheStateService()
+		{
+			int port = TestGame.FreePort();
+			StateServiceServer service = new StateServiceServer(port, "Player1");
+			service.Start();
+			try
+			{
+				TestGame.Boot(port);
+				Assert.True(FacadeManager.webServiceFacade.IsSignedIn);
+				Assert.Equal("Player1", AStateServiceRequest.Username);
+			}
+			finally { service.Stop(); }
+		}
+
+		[Fact]
+		public void SignedOutServiceStillCompletesTheBoot()
+		{
+			int port = TestGame.FreePort();
+			StateServiceServer service = new StateServiceServer(port, "");
+			service.Start();
+			try
+			{
+				TestGame.Boot(port);
+				Assert.False(FacadeManager.webServiceFacade.IsSignedIn);
+				Assert.Single(TestGame.Log, line => line == "Log: XML loading complete.");
+			}
+			finally { service.Stop(); }
+		}
+
+		[Fact]
+		public void NoServiceStillCompletesTheBootSignedOut()
+		{
+			TestGame.Boot();
+			Assert.False(FacadeManager.webServiceFacade.IsSignedIn);
+			Assert.Contains(TestGame.Log, line => line.StartsWith("Log: UnityUrlRequest failed"));
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using ZALVITIA.net.stateservice;
+
+namespace GameTests
+{
+	// Boots the game as the player program does: the KickStart object with the shipped XML data, frames until it has started.
+	public static class TestGame
+	{
+		public static readonly List<string> Log = new List<string>();
+		static TestGame() { EngineHost.Log += (type, text) => Log.Add(type + ": " + text); }
+
+		// statePort: where the state service is looked for (a port with nothing on it when none is given)
+		public static KickStart Boot(int statePort = 0)
+		{
+			EngineHost.Reset();
+			Log.Clear();
+			EngineHost.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "game-tests.prefs");
+			File.Delete(EngineHost.PlayerPrefsFile);
+			foreach (FieldInfo field in typeof(FacadeManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!field.FieldType.IsValueType) field.SetValue(null, null);
+			AStateServiceRequest.IsSignedIn = false;
+			AStateServiceRequest.Username = "";
+
+			KickStart kickStart = PlayerBoot.CreateKickStart();
+			string port = (statePort == 0 ? FreePort() : statePort).ToString();
+			for (int i = 0; i < kickStart.xmls.Length; i++)
+				kickStart.xmls[i] = new TextAsset(kickStart.xmls[i].name, kickStart.xmls[i].text.Replace("127.0.0.1:8642", "127.0.0.1:" + port));
+			FramesUntil(() => FacadeManager.screenFacade != null && FacadeManager.gameSceneFacade.currentSceneId == "HeroFactory" && Application.loadedLevelName == "HeroFactory");
+			return kickStart;
+		}
+
+		// runs frames, letting real time pass for what the game fetches, until the condition holds (at most 10 s)
+		public static void FramesUntil(Func<bool> condition)
+		{
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while (!condition())
+			{
+				if (DateTime.Now > end) throw new TimeoutException("the game did not get there: " + string.Join("\n", Log));
+				EngineHost.Frame();
+				Thread.Sleep(2);
+			}
+		}
+
+		public static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		public static T Screen<T>(EScreenType type) where T : ScreenSuperclass
+		{
+			ScreenManager manager = (ScreenManager)FacadeManager.Instance.getItem("facades.screenFacade.screenManager");
+			return (T)manager[type];
+		}
+	}
+}
