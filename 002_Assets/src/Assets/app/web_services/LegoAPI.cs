@@ -25,8 +25,14 @@ public class LegoAPI
 	public void checkLogIn(ReturnFunction signedIn, ReturnFunction notSignedIn)
 	{
 		IsUserSignedIn request = new IsUserSignedIn();
-		request.setListeners(delegate(StateServiceEventData eData) { signedIn(); },
-		                     delegate(StateServiceEventData eData) { notSignedIn(); });
+		request.setListeners(delegate(StateServiceEventData eData) {
+				if (Debug.isDebugBuild) Debug.Log("Signed in as " + AStateServiceRequest.Username);
+				signedIn();
+			},
+			delegate(StateServiceEventData eData) {
+				if (Debug.isDebugBuild) Debug.Log("Not signed in");
+				notSignedIn();
+			});
 		request.execute();
 	}
 	
