@@ -17,6 +17,7 @@ public class GameItem_HeroFactoryController : GameItem
 	public GameObject levelSelectArea;
 	public GameObject statisticsScreenArea;
 	public GameObject redeemCodeScreenArea;
+	public GameObject logInConsoleArea;
 	
 	public GameItem_HeroFactoryArea rndArea;
 	
@@ -47,6 +48,13 @@ public class GameItem_HeroFactoryController : GameItem
 		{
 			area = redeemCodeScreenArea.GetComponentInChildren(typeof(GameItem_HeroFactoryArea)) as GameItem_HeroFactoryArea;
 			area.SetupHeroFactoryArea( this, redeemCodeScreenArea.GetComponentInChildren(typeof(GameItem_HFRedeemConsole)) as IHeroFactoryArea );
+			areaList.Add(area);
+		}
+		
+		if(logInConsoleArea != null)
+		{
+			area = logInConsoleArea.GetComponentInChildren(typeof(GameItem_HeroFactoryArea)) as GameItem_HeroFactoryArea;
+			area.SetupHeroFactoryArea( this, logInConsoleArea.GetComponentInChildren(typeof(GameItem_HFLogInConsole)) as IHeroFactoryArea );
 			areaList.Add(area);
 		}
 		

@@ -24,7 +24,7 @@ public static class PlayerBoot
 		return kickStart;
 	}
 
-	// one blank asset for each lookUp entry of the data, of the engine type its "asset" attribute names (a GameObject when none)
+	// one blank asset (a prefab for a GameObject) for each lookUp entry of the data, of the engine type its "asset" attribute names; a skin holds the custom styles its "customStyles" attribute names
 	static Object[] Placeholders(string[] files)
 	{
 		List<Object> assets = new List<Object>();
@@ -36,11 +36,12 @@ public static class PlayerBoot
 			{
 				string type = entry.GetAttribute("asset");
 				if (type == "") continue;
-				Object asset = type == "GameObject" ? new GameObject(entry.Name)
+				Object asset = type == "GameObject" ? EngineHost.Prefab(entry.Name)
 					: type == "Texture2D" ? new Texture2D(1, 1)
 					: (Object)Activator.CreateInstance(typeof(Object).Assembly.GetType("UnityEngine." + type));
 				asset.name = entry.Name;
-				Object.DontDestroyOnLoad(asset);
+				if (asset is GUISkin && entry.HasAttribute("customStyles"))
+					((GUISkin)asset).customStyles = entry.GetAttribute("customStyles").Split(',').Select(n => new GUIStyle { name = n }).ToArray();
 				assets.Add(asset);
 			}
 		}

@@ -26,6 +26,14 @@ namespace UnityEngine
 			if (Log != null) Log(type, message == null ? "Null" : message.ToString());
 		}
 
+		// A new prefab asset, as Unity loads one from the project: its components wake only in the copies Instantiate makes.
+		public static GameObject Prefab(string name)
+		{
+			GameObject prefab = new GameObject(name);
+			prefab.MakePrefab();
+			return prefab;
+		}
+
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 		public static void Wait(float seconds) { Frames((int)Math.Ceiling(seconds / FrameTime - 0.0001f)); }
 

@@ -10,6 +10,8 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool m_active = true;
 		internal bool m_keepOnLoad;
+		// A prefab asset: outside the scene (not run, not found, kept across loads) until instantiated.
+		internal bool m_isPrefab;
 		readonly Transform m_transform;
 
 		public GameObject() : this("New Game Object") {}
@@ -52,7 +54,7 @@ namespace UnityEngine
 		// Awake (then OnEnable) for the behaviours of this object and its children not woken yet, on active objects.
 		internal void AwakeHierarchy()
 		{
-			if (m_destroyed) return;
+			if (m_destroyed || m_isPrefab) return;
 			if (m_active) foreach (MonoBehaviour b in Behaviours()) b.Wake();
 			foreach (Transform child in m_transform.m_children.ToArray()) child.gameObject.AwakeHierarchy();
 		}
@@ -115,7 +117,7 @@ namespace UnityEngine
 			if (b != null)
 			{
 				b.DefaultStrings();
-				if (m_active) b.Wake();
+				if (m_active && !m_isPrefab) b.Wake();
 			}
 			return c;
 		}
@@ -164,6 +166,13 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return all.FindAll(go => go.m_active && go.tag == tag).ToArray();
+		}
+
+		internal void MakePrefab()
+		{
+			m_isPrefab = true;
+			all.Remove(this);
+			foreach (Transform child in m_transform.m_children) child.gameObject.MakePrefab();
 		}
 
 		internal override void EngineDestroy(bool sendMessages)

@@ -48,6 +48,7 @@ namespace UnityEngine
 				if (m_parent != null) m_parent.m_children.Remove(this);
 				m_parent = value;
 				if (value != null) value.m_children.Add(this);
+				if (value != null && value.gameObject.m_isPrefab) gameObject.MakePrefab();
 				position = p;
 				rotation = r;
 				m_localScale = value == null ? s : Divide(s, value.lossyScale);

@@ -17,7 +17,7 @@ public class WebServiceFacade : TreeItem
 		get
 		{
 			ApplicationSettings.STATESERVICE_URL = getItem("stateServiceUrl").Value.String;
-			ApplicationSettings.CODE_VALIDATION_URL = getItem("codeValidationUrl").Value.String;
+			ApplicationSettings.CODE_VALIDATION_URL = ValidateCode.ServiceUrl = getItem("codeValidationUrl").Value.String;
 			return LegoAPI.Instance;
 		}
 	}

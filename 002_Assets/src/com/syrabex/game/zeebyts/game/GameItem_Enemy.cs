@@ -344,7 +344,6 @@ public class GameItem_Enemy : NPCController
 			if(!shedResult)
 			{
 				ChangeState(State.Die);
-				FacadeManager.gameSceneFacade.gameStatsFacade.logKill(true);
 			}
 		}
 	}
