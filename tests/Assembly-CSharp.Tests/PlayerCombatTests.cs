@@ -63,6 +63,8 @@ namespace GameTests
 			return player;
 		}
 
+		static float Health { get { return FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat; } }
+
 		static float Stat(string key)
 		{
 			return float.Parse(FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.getStatValue(key), System.Globalization.CultureInfo.InvariantCulture);
@@ -183,17 +185,20 @@ namespace GameTests
 		public void ZeroHealthKillsThePlayerWhoRespawnsAtTheCheckpoint()
 		{
 			ThirdPersonController player = LoadLevel(level => new GameObject("Start").transform.position = new Vector3(10, 0, 10));
-			float full = FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat;
+			float full = Health;
 			player.GetComponent<Targetable>().Shootable.HitByProjectile(new ProjectileInfo { damage = 200 });
 			Assert.True(player.IsDead());
-			Assert.Equal(0f, FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat);
+			Assert.Equal(0f, Health);
+			TreeItem knockback = FacadeManager.Instance.getItem("events.CommonGame.knockbackPlayer");
+			knockback.getItem("direction").Value.Vector3 = new Vector3(0, 0, -5);
+			FacadeManager.Instance.publicDispatchEvent(knockback);
 			Hold(KeyCode.UpArrow, 10);
 			Assert.Equal(0f, player.transform.position.z, 2);
 			EngineHost.Frames(5);
 			Assert.True(player.animation.IsPlaying("death"));
 			EngineHost.Wait(2.5f);
 			Assert.False(player.IsDead());
-			Assert.Equal(full, FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat);
+			Assert.Equal(full, Health);
 			Assert.Equal(new Vector3(10, 0, 10), player.transform.position);
 		}
 
@@ -266,7 +271,14 @@ namespace GameTests
 			EngineHost.Wait(0.3f);
 			Assert.NotNull(Attack(player).CurrentTarget);
 			float shots = Stat("shotsFired");
-			Hold(KeyCode.LeftControl, 1);
+			GameObject muzzle = player.GetComponent<GameItem_PlayerSkeleton>().longRangedMuzzleFlash;
+			Assert.Equal("MuzzleEnd", muzzle.name);
+			EngineHost.PressKey(KeyCode.LeftControl);
+			EngineHost.Frame();
+			Assert.True(muzzle.active);
+			EngineHost.ReleaseKey(KeyCode.LeftControl);
+			EngineHost.Frames(2);
+			Assert.False(muzzle.active);
 			Assert.Equal(shots + 1, Stat("shotsFired"));
 			Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Projectile)));
 			Hold(KeyCode.LeftControl, 1);
@@ -299,15 +311,20 @@ namespace GameTests
 		public void LasersExplosionsAndShotsHurtThePlayer()
 		{
 			ThirdPersonController player = LoadLevel();
-			float full = FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat;
+			float full = Health;
 			player.gameObject.SendMessage("OnLaserDamage", 5f);
-			Assert.Equal(full - 3.65f, FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat, 3);
+			Assert.Equal(full - 3.65f, Health, 3);
 			player.gameObject.SendMessage("OnExplosionDamage", 5f);
-			Assert.Equal(full - 7.3f, FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat, 3);
+			Assert.Equal(full - 7.3f, Health, 3);
 			Attack(player).HitByProjectile(new ProjectileInfo { damage = 5 });
-			Assert.Equal(full - 10.95f, FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat, 3);
+			Assert.Equal(full - 10.95f, Health, 3);
 			EngineHost.Frame();
 			Assert.True(player.animation.IsPlaying("hit_reaction"));
+			AudioSource sound = player.GetComponent<GameItem_PlayerSkeleton>().longRangedMuzzleFlash.transform.parent.audio;
+			Assert.True(sound.isPlaying && sound.loop);
+			Assert.Equal("electricity_shocking_loop_08", sound.clip.name);
+			EngineHost.Frame();
+			Assert.False(sound.isPlaying);
 		}
 
 		[Fact]
@@ -391,11 +408,248 @@ namespace GameTests
 				explosion.dpsRate = 0.5f;
 				explosion.explosionTime = 1;
 			});
-			float before = FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat;
+			float before = Health;
 			EngineHost.Wait(0.9f);
-			Assert.InRange(FacadeManager.gameSceneFacade.gameStatsFacade.HealthFloat, before - 4f, before - 3.5f);
+			Assert.InRange(Health, before - 4f, before - 3.5f);
 			EngineHost.Wait(0.3f);
 			Assert.True(explosion == null);
+		}
+
+		// SplitFace's grenade: a prefab asset with its light and body, instantiated and fired as the boss does.
+		static GameItem_Grenade Grenade(Vector3 at, float fuseTime, bool playerProjectile)
+		{
+			GameObject prefab = EngineHost.Prefab("grenade");
+			prefab.AddComponent<Light>();
+			prefab.AddComponent<Rigidbody>().useGravity = false;
+			prefab.AddComponent<GameItem_Grenade>().explosionPrefab = EngineHost.Prefab("smallExplosion");
+			GameItem_Grenade grenade = ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<GameItem_Grenade>();
+			grenade.transform.position = at;
+			grenade.gameObject.layer = FacadeManager.ENEMY_PROJECTILE_LAYER;
+			grenade.init(5f, 10f, fuseTime, playerProjectile);
+			return grenade;
+		}
+
+		static void Land(Component thing, int layer = 0) { thing.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = new GameObject("Ground") { layer = layer } }); }
+
+		[Fact]
+		public void GrenadeArcsFusesOnLandingThenBlastsThePlayerBack()
+		{
+			ThirdPersonController player = LoadLevel();
+			float full = Health;
+			GameItem_Grenade grenade = Grenade(new Vector3(0, 1, 8), 1f, false);
+			grenade.Fire(new Vector3(0, 0, -1), 6f, 3f);
+			EngineHost.Wait(0.55f);
+			Assert.InRange(grenade.transform.position.y, 3.5f, 4.1f);
+			EngineHost.Wait(0.55f);
+			Assert.InRange(grenade.transform.position.z, 1.5f, 2.4f);
+			Land(grenade);
+			bool blinked = false;
+			for (int i = 0; i < 32; i++) { EngineHost.Frame(); blinked |= grenade && !grenade.light.enabled; }
+			Assert.True(blinked);
+			Assert.True(grenade == null);
+			Assert.NotNull(GameObject.Find("smallExplosion(Clone)"));
+			Assert.Equal(full - 7.3f, Health, 3);
+			EngineHost.Frames(10);
+			Assert.True(player.transform.position.z < -1f, "at " + player.transform.position);
+		}
+
+		[Fact]
+		public void GrenadeFusesOnlyOnTheGroundAndHurtsOnlyThePlayerInReach()
+		{
+			ThirdPersonController player = LoadLevel();
+			float full = Health;
+			GameItem_Grenade onEnemy = Grenade(new Vector3(0, 1, 3), 0f, false), far = Grenade(new Vector3(0, 1, 6), 0f, false), own = Grenade(new Vector3(0, 1, 2), 0f, true);
+			onEnemy.Fire(new Vector3(0, 0, 1), 6f, 3f);
+			Land(onEnemy, LayerMask.NameToLayer("Enemy"));
+			Land(far);
+			Land(own);
+			EngineHost.Frame();
+			Assert.True(far == null && own == null);
+			Assert.True(onEnemy != null && onEnemy.transform.position.y > 1f);
+			Assert.Equal(full, Health);
+			Assert.Equal(0f, player.transform.position.z, 2);
+		}
+
+		// a ProjectileTrigger the scene stands at a place
+		static ProjectileTrigger Switch(string name, float z, bool enabled, float health, int times, TriggerDeactivation deactivation)
+		{
+			ProjectileTrigger trigger = Body(name, new Vector3(0, 1, z)).AddComponent<ProjectileTrigger>();
+			trigger.isEnabled = enabled;
+			trigger.targetHealth = health;
+			trigger.timesCanBeTriggered = times;
+			trigger.deactivationType = deactivation;
+			return trigger;
+		}
+
+		static SceneEventTarget Send(string eventToSend, params Component[] receivers)
+		{
+			return new SceneEventTarget { eventToSend = eventToSend, receivers = receivers.Select(r => r.gameObject).ToArray() };
+		}
+
+		static void Shoot(Component target, float damage) { target.GetComponent<Targetable>().Shootable.HitByProjectile(new ProjectileInfo { damage = damage }); }
+
+		static void SceneEvent(Component receiver, string type) { FacadeManager.gameSceneFacade.triggerGameSceneEvent(null, type, new[] { receiver.gameObject }); }
+
+		[Fact]
+		public void HitAreaTriggerSendsItsSceneEventToItsTargetsUntilUsedUp()
+		{
+			HitAreaTrigger trigger = null;
+			ProjectileTrigger lamp = null;
+			ThirdPersonController player = LoadLevel(level =>
+			{
+				lamp = Switch("Lamp", 20, false, 1, 1, TriggerDeactivation.Destroy);
+				trigger = new GameObject("Gate").AddComponent<HitAreaTrigger>();
+				trigger.eventToSend = "Activate";
+				trigger.targets = new[] { lamp.gameObject };
+				trigger.timesCanBeTriggered = 2;
+			});
+			SceneEvent(trigger, "Dectivate");
+			trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
+			Assert.False(lamp.isEnabled);
+			SceneEvent(trigger, "Activate");
+			trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
+			Assert.True(lamp.GetComponent<Targetable>().isActiveTarget);
+			EngineHost.Frame();
+			Assert.True(trigger != null);
+			trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
+			EngineHost.Frame();
+			Assert.True(trigger == null);
+		}
+
+		[Fact]
+		public void HitAreaTriggerExSendsEnterExitAndDeathEvents()
+		{
+			HitAreaTriggerEx trigger = null;
+			ProjectileTrigger lamp = null, door = null;
+			ThirdPersonController player = LoadLevel(level =>
+			{
+				lamp = Switch("Lamp", 20, false, 1, 1, TriggerDeactivation.Destroy);
+				door = Switch("Door", 25, false, 1, 1, TriggerDeactivation.Destroy);
+				trigger = new GameObject("Zone").AddComponent<HitAreaTriggerEx>();
+				trigger.targetList.Add(Send("Activate", lamp));
+				trigger.onExitTargetList.Add(Send("Dectivate", lamp));
+				trigger.onDeathTargetList.Add(Send("Activate", door));
+				trigger.destroyOn = HitAreaTriggerEx.DestroyEvent.OnExit;
+				trigger.timesCanBeTriggered = 1;
+			});
+			trigger.gameObject.SendMessage("OnTriggerEnter", player.collider);
+			Assert.True(lamp.isEnabled);
+			EngineHost.Frame();
+			Assert.True(trigger != null);
+			trigger.gameObject.SendMessage("OnTriggerExit", player.collider);
+			Assert.False(lamp.GetComponent<Targetable>().isActiveTarget);
+			Assert.False(door.isEnabled);
+			EngineHost.Frame();
+			Assert.True(door.isEnabled);
+			Assert.True(trigger == null);
+		}
+
+		[Fact]
+		public void ProjectileTriggerSendsItsEventsThenIsDestroyedOrDisabled()
+		{
+			ProjectileTrigger crate = null, lamp = null, grate = null;
+			LoadLevel(level =>
+			{
+				lamp = Switch("Lamp", 20, false, 5, 2, TriggerDeactivation.Disable);
+				grate = Switch("Grate", 25, true, 5, 1, TriggerDeactivation.Destroy);
+				crate = Switch("Crate", 30, true, 10, 1, TriggerDeactivation.Destroy);
+				crate.targetList.Add(Send("Activate", lamp));
+				crate.onDeathTargetList.Add(Send("Dectivate", grate));
+			});
+			Shoot(lamp, 6);
+			Assert.Equal(5f, lamp.targetHealth);
+			Shoot(crate, 5);
+			Assert.Equal(5f, crate.targetHealth);
+			Assert.False(lamp.isEnabled);
+			Shoot(crate, 6);
+			Assert.True(lamp.GetComponent<Targetable>().isActiveTarget);
+			Assert.False(grate.GetComponent<Targetable>().isActiveTarget);
+			EngineHost.Frame();
+			Assert.True(crate == null);
+			Shoot(lamp, 6);
+			Assert.True(lamp.isEnabled);
+			Assert.Equal(5f, lamp.targetHealth);
+			Shoot(lamp, 6);
+			Assert.False(lamp.GetComponent<Targetable>().isActiveTarget);
+			Assert.Equal(5f, lamp.targetHealth);
+			Assert.Equal(2, lamp.timesCanBeTriggered);
+		}
+
+		[Fact]
+		public void ProjectilePickerActivatesOneTriggerAndAimsTheTargetCamera()
+		{
+			ProjectilePicker picker = null;
+			PlayerTargetCamera aim = null;
+			ThirdPersonController player = LoadLevel(level =>
+			{
+				aim = new GameObject("Boss Target Camera").AddComponent<PlayerTargetCamera>();
+				aim.targetCamera = new GameObject("Aim Camera").AddComponent<Camera>();
+				picker = new GameObject("Shoot Points").AddComponent<ProjectilePicker>();
+				picker.playerTargetCamera = aim;
+				Switch("Left", 10, false, 1, 1, TriggerDeactivation.Disable).transform.parent = picker.transform;
+				Switch("Right", 10, false, 1, 1, TriggerDeactivation.Disable).transform.parent = picker.transform;
+				picker.transform.Find("Right").position = new Vector3(10, 1, 10);
+			});
+			SceneEvent(picker, "init");
+			Assert.Equal("Right", picker.CurrentTransform.name);
+			Assert.True(picker.CurrentTargetable.isActiveTarget);
+			Assert.False(picker.transform.Find("Left").GetComponent<Targetable>().isActiveTarget);
+			EngineHost.Frame();
+			Vector3 look = aim.targetCamera.transform.forward;
+			Assert.True(look.x > 0.5f && look.z > 0.5f, "looks " + look);
+			picker.PickByName("Left");
+			Assert.Equal(aim.target, picker.CurrentTransform);
+			SceneEvent(picker, "deactivate");
+			Assert.False(picker.CurrentTargetable.isActiveTarget);
+		}
+
+		[Fact]
+		public void TransitionCameraTakesTheFollowCameraToItsViewAndBack()
+		{
+			TransitionCamera console = null;
+			ThirdPersonController player = LoadLevel(level =>
+			{
+				Camera view = new GameObject("Console View").AddComponent<Camera>();
+				view.transform.position = new Vector3(5, 3, 5);
+				view.fieldOfView = 30;
+				console = new GameObject("Console").AddComponent<TransitionCamera>();
+				console.ICameraScriptComponent = "SpringFollowCamera";
+				console.matchCamera = view;
+			});
+			Camera camera = player.followCamera.camera;
+			console.Back();
+			console.Go();
+			EngineHost.Wait(1.2f);
+			Assert.False(console.IsTransitioning);
+			Assert.Equal(new Vector3(5, 3, 5), camera.transform.position);
+			Assert.Equal(30f, camera.fieldOfView);
+			console.Back();
+			EngineHost.Wait(0.7f);
+			Assert.Equal(60f, camera.fieldOfView);
+			Hold(KeyCode.UpArrow, 30);
+			Assert.True(camera.transform.position.x < 4f, "camera at " + camera.transform.position);
+		}
+
+		[Fact]
+		public void UnderwaterMissionMakesThePlayerSwimUnderLighterGravity()
+		{
+			ThirdPersonController player = LoadLevel(level => { GameObject pad = new GameObject("Locator_Dock"); pad.tag = "Parsable"; pad.transform.position = new Vector3(0, 0, 5); });
+			FacadeManager.Instance.publicDispatchEvent(Event("target", "facades.dataFacade.persistantDataFacade.missionDataFacade", "event", "select", "mission", "3"));
+			TreeItem teleport = Event("target", "facades.gameSceneFacade", "event", "teleportPlayer");
+			teleport.getItem("locator", TreeItem.CreationMode.Create).Value.GameItem = GameObject.Find("Locator_Dock").GetComponent<GameItem>();
+			FacadeManager.Instance.publicDispatchEvent(teleport);
+			EngineHost.Frames(3);
+			Assert.Equal(5f, player.transform.position.z, 2);
+			Assert.True(player.animation.IsPlaying("swim_idle"));
+			GameItem_PlayerSkeletonArmour armour = player.GetComponent<GameItem_PlayerSkeleton>().Armour;
+			Assert.Equal(1, armour.GetConnector("CON_14").transform.childCount);
+			Assert.Equal(1, armour.GetConnector("CON_15").transform.childCount);
+			float floor = player.transform.position.y;
+			player.gameObject.SendMessage("PlayerVerticalJump", player.transform.position + new Vector3(0, 3, 0));
+			EngineHost.Wait(0.5f);
+			Assert.InRange(player.transform.position.y, floor + 1.5f, floor + 2.8f);
+			EngineHost.Wait(0.8f);
+			Assert.True(player.transform.position.y > floor + 3.2f, "rose to " + player.transform.position.y);
 		}
 	}
 }

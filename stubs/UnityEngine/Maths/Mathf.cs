@@ -97,6 +97,9 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random generator = new System.Random();
+		static int currentSeed;
+		// Setting the seed restarts the sequence.
+		public static int seed { get { return currentSeed; } set { currentSeed = value; generator = new System.Random(value); } }
 		// 0..1, both inclusive.
 		public static float value { get { return (float)(generator.Next(0x1000001) / (double)0x1000000); } }
 

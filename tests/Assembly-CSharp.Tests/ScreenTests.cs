@@ -1,0 +1,369 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using ZALVITIA.net.stateservice;
+
+namespace GameTests
+{
+	public class ScreenTests
+	{
+		// plays the part of whatever an event targets (a scene item, the scene manager): records the events that reach it
+		public class Listener : TreeItem
+		{
+			public readonly List<TreeItem> heard = new List<TreeItem>();
+			public override void receiveEvent(TreeItem e) { heard.Add(e); }
+			public bool Heard(string id) { return heard.Any(e => e.getId() == id); }
+		}
+
+		static void Dispatch(string evt) { FacadeManager.Instance.publicDispatchEvent(evt); }
+		static bool Visible(EScreenType type) { return TestGame.Screen<ScreenSuperclass>(type).isVisible; }
+		static bool Drawn(string text) { return EngineHost.Drawn.Any(r => r.text == text); }
+		// clicks the button once it has come to rest
+		static void Click(string label)
+		{
+			Rect? last = null;
+			TestGame.FramesUntil(() => { Rect? now = EngineHost.Drawn.Where(r => r.text == label).Select(r => (Rect?)r.rect).FirstOrDefault(); bool still = now != null && now.Equals(last); last = now; return still; });
+			Assert.True(EngineHost.Click(label));
+			EngineHost.Frames(2);
+		}
+		static void Key(KeyCode key) { EngineHost.PressKey(key); EngineHost.Frame(); EngineHost.ReleaseKey(key); EngineHost.Frame(); }
+		static TreeItem Data(string path) { return FacadeManager.Instance.getItem(path); }
+		static XMLData Xml { get { return (XMLData)Data("facades.dataFacade.dataServicesFacade.XMLData"); } }
+
+		// the HeroFactory level as its scene holds what the screens look up: the main camera and the camera manager
+		static void BuildScene(string level)
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.AddComponent<Camera>();
+			camera.tag = "MainCamera";
+			new GameObject("CameraManager").tag = "Parsable";
+		}
+
+		// boots with that scene and waits until the boot's transition has gone; the zib camera prefab stands where its asset would
+		static void Boot(int statePort = 0)
+		{
+			EngineHost.LevelLoading += BuildScene;
+			try { TestGame.Boot(statePort); }
+			finally { EngineHost.LevelLoading -= BuildScene; }
+			GameObject zibCam = EngineHost.Prefab("ZibCam_PREFAB");
+			zibCam.AddComponent<Camera>();
+			GameObject zib = new GameObject("zib");
+			zib.transform.parent = zibCam.transform;
+			zib.AddComponent<Animation>();
+			Data("prototypes.additionalAssets.ZibCam").Value.GameObject = zibCam;
+			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
+		}
+
+		// routes the events to a listener, beside or instead of their shipped targets
+		static Listener Listen(params string[] eventPaths)
+		{
+			Xml.addXMLFromString("<probe><listener type=\"" + typeof(Listener).AssemblyQualifiedName + "\"/></probe>");
+			foreach (string path in eventPaths)
+			{
+				string[] ids = path.Split('.');
+				Xml.addXMLFromString("<events><" + ids[0] + "><" + ids[1] + " target=\"probe.listener\"/></" + ids[0] + "></events>");
+				Data("events." + path + ".target").Value.String = "probe.listener";
+			}
+			return (Listener)Data("probe.listener");
+		}
+
+		static void ShowHelp(string text)
+		{
+			Data("events.Global.helpPopUpWithSpecificText.zibText").Value.String = text;
+			Dispatch("Global.helpPopUpWithSpecificText");
+		}
+
+		static int port;
+		static StateServiceServer Service(string user)
+		{
+			port = TestGame.FreePort();
+			StateServiceServer service = new StateServiceServer(port, user);
+			service.Start();
+			return service;
+		}
+
+		static PlayerDataFacade Player { get { return FacadeManager.dataFacade.persistantDataFacade.playerDataFacade; } }
+		static HeroPointsFacade Points { get { return FacadeManager.dataFacade.heroPointsFacade; } }
+
+		[Fact]
+		public void FirstScreenIsDrawnWithItsLocalisedTexts()
+		{
+			Boot();
+			TestGame.FramesUntil(() => Drawn("HERO FACTORY"));
+			Assert.Contains(EngineHost.Drawn, r => r.kind == "button" && r.text == "Pause");
+		}
+
+		[Fact]
+		public void EscapeOpensPauseAndResumeClosesIt()
+		{
+			Boot();
+			Key(KeyCode.Escape);
+			TestGame.FramesUntil(() => Visible(EScreenType.PAUSE_SCREEN));
+			Click("Resume");
+			Assert.Equal(1f, Time.timeScale);
+			TestGame.FramesUntil(() => !Visible(EScreenType.PAUSE_SCREEN));
+			Assert.True(Visible(EScreenType.HERO_FACTORY));
+		}
+
+		[Fact]
+		public void PauseMuteButtonWritesTheAudioSetting()
+		{
+			Boot();
+			Click("Pause");
+			Click("Mute");
+			Assert.True(FacadeManager.audioFacade.isMute);
+			Click("Unmute");
+			Assert.False(FacadeManager.audioFacade.isMute);
+		}
+
+		[Theory]
+		[InlineData("showCaroselScreenEntryBar", "Choose hero", "caroselScreenBtn", EScreenType.CAROSEL_SCREEN_ENTRY_BAR)]
+		[InlineData("showRnDScreenEntryBar", "Research and development", "rndScreenBtn", EScreenType.RESEARCH_AND_DEVELOPMENT_ENTRY_BAR)]
+		[InlineData("showStatisticsScreenEntryBar", "Statistics", "statisticsScreenBtn", EScreenType.STATISTICS_SCREEN_ENTRY_BAR)]
+		[InlineData("showLevelSelectEntryBar", "Select mission", "levelSelectBtn", EScreenType.LEVEL_SELECT_ENTRY_BAR)]
+		public void EntryBarSendsItsButtonAndSlidesOut(string show, string label, string sent, EScreenType type)
+		{
+			Boot();
+			Listener console = Listen("HeroFactory." + sent);
+			Dispatch("HeroFactory." + show);
+			Assert.True(Visible(type));
+			Click(label);
+			TestGame.FramesUntil(() => !Visible(type));
+			Assert.True(console.Heard(sent));
+		}
+
+		[Fact]
+		public void EnterCodeEntryBarSignedOutAsksToSignIn()
+		{
+			Boot();
+			Dispatch("HeroFactory.showEnterCodeEntryBar");
+			TestGame.FramesUntil(() => Drawn("Enter code"));
+			Key(KeyCode.Return);
+			TestGame.FramesUntil(() => Drawn("Sign in to enter a code."));
+			Assert.False(Visible(EScreenType.ENTER_CODE_SCREEN));
+		}
+
+		[Fact]
+		public void EnterCodeEntryBarSignedInOpensCodeEntry()
+		{
+			StateServiceServer service = Service("Player1");
+			try
+			{
+				Boot(port);
+				TestGame.FramesUntil(() => FacadeManager.webServiceFacade.IsSignedIn);
+				Dispatch("HeroFactory.showEnterCodeEntryBar");
+				Click("Enter code");
+				TestGame.FramesUntil(() => Visible(EScreenType.ENTER_CODE_SCREEN));
+			}
+			finally { service.Stop(); }
+		}
+
+		[Fact]
+		public void RefusedCodeShowsTheErrorScreenAndKeepsTheCode()
+		{
+			StateServiceServer service = Service("Player1");
+			try
+			{
+				Boot(port);
+				Dispatch("HeroFactory.enterCodeScreenBtn");
+				TestGame.FramesUntil(() => Drawn("Submit"));
+				EngineHost.TypeText("ABCD-1234");
+				EngineHost.Frame();
+				Click("Submit");
+				TestGame.FramesUntil(() => Visible(EScreenType.HERO_POINT_ERROR_SCREEN));
+				Assert.Equal(0, Points.currentHeroPoints);
+				Assert.Equal("ABCD-1234", PlayerPrefs.GetString(EnterCodeScreen.LAST_CODE));
+			}
+			finally { service.Stop(); }
+		}
+
+		[Fact]
+		public void CodeSuccessHandlerShowsTheConfirmationWithThePoints()
+		{
+			Boot();
+			Dispatch("HeroFactory.enterCodeScreenBtn");
+			EnterCodeScreen screen = TestGame.Screen<EnterCodeScreen>(EScreenType.ENTER_CODE_SCREEN);
+			TestGame.FramesUntil(() => Drawn("Submit"));
+			screen.onCodeValidateSucess();
+			TestGame.FramesUntil(() => Visible(EScreenType.HERO_POINT_CONFIRMATION_SCREEN));
+			Assert.False(Visible(EScreenType.ENTER_CODE_SCREEN));
+		}
+
+		[Fact]
+		public void TutorialCodeGivesItsPointsOnce()
+		{
+			Boot();
+			Player.IsPlayerDoingTutorial = true;
+			for (int i = 0; i < 2; i++)
+			{
+				Dispatch("HeroFactory.enterCodeScreenBtn");
+				EngineHost.Wait(5f);
+				Key(KeyCode.Return);
+				TestGame.FramesUntil(() => Visible(i == 0 ? EScreenType.HERO_POINT_CONFIRMATION_SCREEN : EScreenType.HERO_POINT_ERROR_SCREEN));
+			}
+			Assert.Equal(50, Points.currentHeroPoints);
+		}
+
+		[Theory]
+		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM)]
+		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE)]
+		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER)]
+		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX)]
+		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE)]
+		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type)
+		{
+			Boot();
+			Data("events.CommonGame.showBossScreen.boss").Value.String = boss;
+			Dispatch("CommonGame.showBossScreen");
+			Assert.True(Visible(type));
+			TestGame.FramesUntil(() => Time.timeScale == 0f);
+			TestGame.FramesUntil(() => !Visible(type));
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void HudPauseButtonOpensThePauseScreen()
+		{
+			Boot();
+			Data("events.CommonGame.showBossScreen.boss").Value.String = "Jawblade";
+			Dispatch("CommonGame.showBossScreen");
+			TestGame.FramesUntil(() => Visible(EScreenType.HUD_SCREEN));
+			Click("Pause");
+			Assert.True(Visible(EScreenType.PAUSE_SCREEN));
+		}
+
+		[Fact]
+		public void TopBarCounterEasesToTheNewHeroPoints()
+		{
+			Boot();
+			Points.addHeroPoints(120);
+			TestGame.FramesUntil(() => EngineHost.Drawn.Any(r => r.style == "dynamicFontTwo"));
+			Assert.Contains(EngineHost.Drawn, r => r.style == "dynamicFontTwo" && int.Parse(r.text) < 120);
+			EngineHost.Wait(1.2f);
+			Assert.Contains(EngineHost.Drawn, r => r.style == "rightAlignWhiteLbl" && r.text == "120");
+		}
+
+		[Fact]
+		public void HeroSelectArrowsSendNextAndPrevious()
+		{
+			Boot();
+			Listener carousel = Listen("HeroFactory.nextHeroSelect", "HeroFactory.prevHeroSelect");
+			Dispatch("HeroFactory.showHeroSelect");
+			Click(">");
+			Assert.True(carousel.Heard("nextHeroSelect"));
+			Assert.False(carousel.Heard("prevHeroSelect"));
+			Click("<");
+			Assert.True(carousel.Heard("prevHeroSelect"));
+		}
+
+		[Fact]
+		public void ResearchStartSpendsHeroPoints()
+		{
+			Boot();
+			ResearchAndDevelopmentFacade rnd = (ResearchAndDevelopmentFacade)Data("facades.dataFacade.researchAndDevelopmentFacade");
+			Points.addHeroPoints(100);
+			Dispatch("HeroFactory.showRnD");
+			Data("events.RD.showPopUp.heroItemId").Value.String = "gun01";
+			Dispatch("RD.showPopUp");
+			Click("Research");
+			Assert.True(rnd.slotIsResearching(0));
+			Assert.True(Points.currentHeroPoints < 100);
+		}
+
+		[Fact]
+		public void ResearchNotificationShowsTheItem()
+		{
+			Boot();
+			Data("events.RD.notifyResearchComplete.heroItemId").Value.String = "gun01";
+			Dispatch("RD.notifyResearchComplete");
+			Assert.True(Visible(EScreenType.NOTIFICATION_POP_UP));
+			TestGame.FramesUntil(() => EngineHost.Drawn.Any(r => r.style == "whiteLbl" && r.text.StartsWith("Level")));
+		}
+
+		[Fact]
+		public void MissionSelectLocksMissionsTheHeroHasNotEarned()
+		{
+			Boot();
+			Data("facades.dataFacade.persistantDataFacade.playerDataFacade.missionStats.generalGameStats.completedMission01").Value.Int = 1;
+			Dispatch("HeroFactory.showLevelSelect");
+			TreeItem select = Data("events.HF_Level_Select.selectLevel");
+			select.getItem("level").Value.String = "Volcano";
+			select.getItem("scene").Value.String = "Level3_1";
+			Dispatch("HF_Level_Select.selectLevel");
+			Click("Launch");
+			Assert.True(Visible(EScreenType.SELECT_MISSION_SCREEN));
+		}
+
+		[Fact]
+		public void StatisticsArrowsStepThroughTheMissions()
+		{
+			Boot();
+			Dispatch("HeroFactory.showStatisticsScreen");
+			Click(">");
+			Assert.True(Drawn("Hero Factory Storage"));
+			Click("<");
+			Click("<");
+			Assert.True(Drawn("Jungle"));
+		}
+
+		[Fact]
+		public void HelpPopUpsQueueAndOkShowsTheNext()
+		{
+			Boot();
+			ShowHelp("First message");
+			ShowHelp("Second message");
+			TestGame.FramesUntil(() => FacadeManager.screenFacade.isHelpDialogShowing());
+			Assert.True(Drawn("First message"));
+			Assert.False(Drawn("Second message"));
+			Click("OK");
+			TestGame.FramesUntil(() => Drawn("Second message"));
+		}
+
+		[Fact]
+		public void TransitionClosesTheDoorsAndSendsTheMidway()
+		{
+			Boot();
+			Listener scenes = Listen("Global.sceneTransitionMidway");
+			Dispatch("Global.startTransition");
+			Assert.True(Visible(EScreenType.TRANSITION_SCREEN));
+			TestGame.FramesUntil(() => scenes.Heard("sceneTransitionMidway"));
+			TestGame.Screen<ScreenSuperclass>(EScreenType.TRANSITION_SCREEN).hideScreen();
+			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
+		}
+
+		[Fact]
+		public void LoadingScreenShowsWhenASceneIsLeft()
+		{
+			Boot();
+			Dispatch("Global.scene_exited");
+			Assert.True(Visible(EScreenType.LOADING_SCREEN));
+			TestGame.FramesUntil(() => Drawn("Loading..."));
+		}
+
+		[Fact]
+		public void IntroStartSendsItsEvent()
+		{
+			Boot();
+			Listener intro = Listen("IntroScreen.start");
+			Xml.addXMLFromString("<events><IntroScreen><show target=\"facades.screenFacade\" event=\"changeScreen\" screen=\"IntroScreen\"/></IntroScreen></events>");
+			Dispatch("IntroScreen.show");
+			Click("Start");
+			Assert.True(intro.Heard("start"));
+			Assert.False(Visible(EScreenType.INTRO_SCREEN));
+		}
+
+		[Fact]
+		public void MissionOutroContinueGoesBackToTheHeroFactory()
+		{
+			Boot();
+			Listener scenes = Listen("CommonGame.quitToHeroFactory");
+			Dispatch("CommonGame.endOfMission");
+			Assert.True(Visible(EScreenType.MISSION_OUTRO_SCREEN));
+			Click("Continue");
+			TestGame.FramesUntil(() => scenes.Heard("quitToHeroFactory"));
+			Assert.False(Visible(EScreenType.MISSION_OUTRO_SCREEN));
+		}
+	}
+}
