@@ -20,12 +20,13 @@ namespace GameTests
 		static void Dispatch(string evt) { FacadeManager.Instance.publicDispatchEvent(evt); }
 		static bool Visible(EScreenType type) { return TestGame.Screen<ScreenSuperclass>(type).isVisible; }
 		static bool Drawn(string text) { return EngineHost.Drawn.Any(r => r.text == text); }
-		// clicks the button once it has come to rest
-		static void Click(string label)
+		// clicks the button (by label, else style; the nth of that name) once it has come to rest
+		static void Click(string label, int nth = 0)
 		{
 			Rect? last = null;
-			TestGame.FramesUntil(() => { Rect? now = EngineHost.Drawn.Where(r => r.text == label).Select(r => (Rect?)r.rect).FirstOrDefault(); bool still = now != null && now.Equals(last); last = now; return still; });
-			Assert.True(EngineHost.Click(label));
+			Func<Rect?> find = () => EngineHost.Drawn.Where(r => r.kind == "button" && (r.text == label || r.style == label)).Select(r => (Rect?)r.rect).Skip(nth).FirstOrDefault();
+			TestGame.FramesUntil(() => { Rect? now = find(); bool still = now != null && now.Equals(last); last = now; return still; });
+			EngineHost.ClickAt(last.Value.x + last.Value.width / 2f, last.Value.y + last.Value.height / 2f);
 			EngineHost.Frames(2);
 		}
 		static void Key(KeyCode key) { EngineHost.PressKey(key); EngineHost.Frame(); EngineHost.ReleaseKey(key); EngineHost.Frame(); }
@@ -75,13 +76,14 @@ namespace GameTests
 			Dispatch("Global.helpPopUpWithSpecificText");
 		}
 
-		static int port;
-		static StateServiceServer Service(string user)
+		// boots signed in (the state service standing by and keeping the saves), runs the body, stops the service
+		static void SignedIn(Action<StateServiceServer> body)
 		{
-			port = TestGame.FreePort();
-			StateServiceServer service = new StateServiceServer(port, user);
+			int port = TestGame.FreePort();
+			StateServiceServer service = new StateServiceServer(port, "Player1");
 			service.Start();
-			return service;
+			try { Boot(port); body(service); }
+			finally { service.Stop(); }
 		}
 
 		static PlayerDataFacade Player { get { return FacadeManager.dataFacade.persistantDataFacade.playerDataFacade; } }
@@ -105,17 +107,6 @@ namespace GameTests
 			Assert.Equal(1f, Time.timeScale);
 			TestGame.FramesUntil(() => !Visible(EScreenType.PAUSE_SCREEN));
 			Assert.True(Visible(EScreenType.HERO_FACTORY));
-		}
-
-		[Fact]
-		public void PauseMuteButtonWritesTheAudioSetting()
-		{
-			Boot();
-			Click("Pause");
-			Click("Mute");
-			Assert.True(FacadeManager.audioFacade.isMute);
-			Click("Unmute");
-			Assert.False(FacadeManager.audioFacade.isMute);
 		}
 
 		[Theory]
@@ -148,25 +139,20 @@ namespace GameTests
 		[Fact]
 		public void EnterCodeEntryBarSignedInOpensCodeEntry()
 		{
-			StateServiceServer service = Service("Player1");
-			try
+			SignedIn(service =>
 			{
-				Boot(port);
 				TestGame.FramesUntil(() => FacadeManager.webServiceFacade.IsSignedIn);
 				Dispatch("HeroFactory.showEnterCodeEntryBar");
 				Click("Enter code");
 				TestGame.FramesUntil(() => Visible(EScreenType.ENTER_CODE_SCREEN));
-			}
-			finally { service.Stop(); }
+			});
 		}
 
 		[Fact]
 		public void RefusedCodeShowsTheErrorScreenAndKeepsTheCode()
 		{
-			StateServiceServer service = Service("Player1");
-			try
+			SignedIn(service =>
 			{
-				Boot(port);
 				Dispatch("HeroFactory.enterCodeScreenBtn");
 				TestGame.FramesUntil(() => Drawn("Submit"));
 				EngineHost.TypeText("ABCD-1234");
@@ -175,8 +161,7 @@ namespace GameTests
 				TestGame.FramesUntil(() => Visible(EScreenType.HERO_POINT_ERROR_SCREEN));
 				Assert.Equal(0, Points.currentHeroPoints);
 				Assert.Equal("ABCD-1234", PlayerPrefs.GetString(EnterCodeScreen.LAST_CODE));
-			}
-			finally { service.Stop(); }
+			});
 		}
 
 		[Fact]
@@ -283,20 +268,6 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void MissionSelectLocksMissionsTheHeroHasNotEarned()
-		{
-			Boot();
-			Data("facades.dataFacade.persistantDataFacade.playerDataFacade.missionStats.generalGameStats.completedMission01").Value.Int = 1;
-			Dispatch("HeroFactory.showLevelSelect");
-			TreeItem select = Data("events.HF_Level_Select.selectLevel");
-			select.getItem("level").Value.String = "Volcano";
-			select.getItem("scene").Value.String = "Level3_1";
-			Dispatch("HF_Level_Select.selectLevel");
-			Click("Launch");
-			Assert.True(Visible(EScreenType.SELECT_MISSION_SCREEN));
-		}
-
-		[Fact]
 		public void StatisticsArrowsStepThroughTheMissions()
 		{
 			Boot();
@@ -343,15 +314,22 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void IntroStartSendsItsEvent()
+		public void IntroStartGoesToTheHeroFactory()
 		{
 			Boot();
-			Listener intro = Listen("IntroScreen.start");
 			Xml.addXMLFromString("<events><IntroScreen><show target=\"facades.screenFacade\" event=\"changeScreen\" screen=\"IntroScreen\"/></IntroScreen></events>");
 			Dispatch("IntroScreen.show");
-			Click("Start");
-			Assert.True(intro.Heard("start"));
-			Assert.False(Visible(EScreenType.INTRO_SCREEN));
+			List<string> loaded = new List<string>();
+			Action<string> load = loaded.Add;
+			EngineHost.LevelLoading += load;
+			try
+			{
+				Click("Start");
+				Assert.False(Visible(EScreenType.INTRO_SCREEN));
+				Assert.True(Visible(EScreenType.TRANSITION_SCREEN));
+				TestGame.FramesUntil(() => loaded.Contains("HeroFactory"));
+			}
+			finally { EngineHost.LevelLoading -= load; }
 		}
 
 		[Fact]
@@ -364,6 +342,186 @@ namespace GameTests
 			Click("Continue");
 			TestGame.FramesUntil(() => scenes.Heard("quitToHeroFactory"));
 			Assert.False(Visible(EScreenType.MISSION_OUTRO_SCREEN));
+		}
+
+		static HeroManagerScreen ShowNode(string node)
+		{
+			Dispatch("HeroFactory.showHeroManager");
+			Data("events.HeroManager.nodePressScreen.node").Value.String = node;
+			Dispatch("HeroManager.nodePressScreen");
+			return TestGame.Screen<HeroManagerScreen>(EScreenType.HERO_MANAGER);
+		}
+
+		[Fact]
+		public void HeroManagerEquipsAnItemTheHeroHasAndSendsOneNotYetResearchedToResearch()
+		{
+			Boot();
+			Listener skeleton = Listen("HeroManager.heroItemChange03");
+			ShowNode("05");
+			Click("itemBox");	// sword01, level 1
+			TreeItem change = skeleton.heard.Single();
+			Assert.Equal("CON_05", change.getItem("connectorName").Value.String);
+			Assert.Equal("sword01", change.getItem("heroItemLookUp").Value.String);
+			Assert.Equal("0,0,0", change.getItem("rotationEuler").Value.String);
+			Assert.Equal(-1, change.getItem("colorSlot").Value.Int);
+			Assert.Equal(0, FacadeManager.dataFacade.heroItemFacade["sword02"].state.level);	// Furno's: level 0 for Rocka
+			Click("friendBoxSmall");
+			TestGame.FramesUntil(() => Visible(EScreenType.RESEARCH_AND_DEVELOPMENT));
+			Assert.Equal("sword02", Player.getItem("heroItemFocus").Value.String);
+			Assert.Single(skeleton.heard);
+		}
+
+		[Fact]
+		public void HeroManagerRotateAndColourOptionsChangeTheItem()
+		{
+			Boot();
+			Listener skeleton = Listen("HeroManager.heroItemChange03");
+			HeroManagerScreen hm = ShowNode("09");
+			Click("Rotate");
+			Click("flipBtn");	// gun01 may not point down: flipping keeps its rotation
+			Assert.Equal("0,0,0", skeleton.heard.Last().getItem("rotationEuler").Value.String);
+			Click("rotateBtn");
+			Assert.Equal("0,-90,0", skeleton.heard.Last().getItem("rotationEuler").Value.String);
+			Click("Back");
+			Click("Colour");
+			Click("colourButtonOverlay", 6);
+			Assert.Equal(6, skeleton.heard.Last().getItem("colorSlot").Value.Int);
+			// pressing on the gradient bar recolours that palette slot with the bar's colour there
+			Texture2D bar = Data(Data("lookUp.gradBar").Value.String).Value.Texture2D;
+			bar.SetPixels(Enumerable.Repeat(new Color(1f, 0f, 0f, 1f), bar.width * bar.height).ToArray());
+			Rect at = EngineHost.Drawn.Last(r => r.style == "colourGradBar").rect;
+			EngineHost.ClickAt(at.x + at.width / 2f, at.y + at.height / 2f);
+			EngineHost.Frames(2);
+			Assert.Equal(new Color(1f, 0f, 0f, 1f), hm.avatarData.Palette.getColor(6));
+		}
+
+		[Fact]
+		public void ResearchBuyNowLevelsTheItemUpAndTheOfferComesBack()
+		{
+			SignedIn(service =>
+			{
+				Listener rnd = Listen("RD.unlock");
+				HeroItem gun = FacadeManager.dataFacade.heroItemFacade["gun01"];
+				Points.addHeroPoints(1000);
+				Dispatch("HeroFactory.showRnD");
+				Data("events.RD.showPopUp.heroItemId").Value.String = "gun01";
+				for (int level = 2; level <= 3; level++)
+				{
+					int unlocks = rnd.heard.Count;
+					Dispatch("RD.showPopUp");
+					Click("Buy now");
+					Assert.Equal(level, gun.state.level);
+					Assert.True(Visible(EScreenType.NOTIFICATION_POP_UP));
+					// the grid (locked meanwhile) asks again only once the pop-up's outro has ended and unlocked it
+					TestGame.FramesUntil(() => rnd.heard.Count > unlocks);
+				}
+				Assert.True(Points.currentHeroPoints < 1000);
+				TestGame.FramesUntil(() => service.LastSave != null);
+			});
+		}
+
+		[Fact]
+		public void MissionLaunchOpensTheBriefingWhoseLaunchStartsTheMission()
+		{
+			Boot();
+			Data("facades.dataFacade.persistantDataFacade.playerDataFacade.missionStats.generalGameStats.completedMission01").Value.Int = 1;
+			Dispatch("HeroFactory.showLevelSelect");
+			TreeItem select = Data("events.HF_Level_Select.selectLevel");
+			select.getItem("level").Value.String = "Volcano";
+			select.getItem("scene").Value.String = "Level3_1";
+			Dispatch("HF_Level_Select.selectLevel");
+			Click("OK");	// Zib: only the mission's hero may go
+			Click("Launch");
+			Assert.True(Visible(EScreenType.SELECT_MISSION_SCREEN));
+			select.getItem("level").Value.String = "Hero Factory Storage";
+			select.getItem("scene").Value.String = "Level1_1";
+			Dispatch("HF_Level_Select.selectLevel");
+			Click("Launch");
+			TestGame.FramesUntil(() => Visible(EScreenType.MISSION_BRIEFING_SCREEN));
+			Assert.Equal("Level1_1", Player.getItem("currentMission").Value.String);
+			Click("Launch");
+			TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			Assert.True(FacadeManager.gameSceneFacade.isGameScene());
+		}
+
+		[Fact]
+		public void PauseSoundButtonsWriteTheAudioSettings()
+		{
+			Boot();
+			AudioFacade audio = FacadeManager.audioFacade;
+			float sfx = audio.sfxVolume, music = audio.musicVolume;
+			Click("Pause");
+			Click("Mute");
+			Assert.True(audio.isMute);
+			Click("Unmute");
+			Assert.False(audio.isMute);
+			Click("-");	// sound effects
+			Assert.Equal(sfx - 1f / 28f, audio.sfxVolume, 4);
+			Click("+", 1);	// music, never above full
+			Assert.Equal(Math.Min(1f, music + 1f / 28f), audio.musicVolume, 4);
+		}
+
+		[Fact]
+		public void PauseExitInAMissionShowsTheOutro()
+		{
+			Boot();
+			Data("events.HeroFactory.launchMission.scene").Value.String = "Level1_1";
+			Dispatch("HeroFactory.launchMission");
+			TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			Dispatch("CommonGame.pause");
+			Click("Exit mission");
+			TestGame.FramesUntil(() => Visible(EScreenType.MISSION_OUTRO_SCREEN));
+			Assert.False(Visible(EScreenType.PAUSE_SCREEN));
+		}
+
+		[Fact]
+		public void DemoEndFreezesTimeAndExitRestartsTheTutorial()
+		{
+			Boot();
+			Xml.addXMLFromString("<facades><dataFacade><isDemo value=\"true\"/></dataFacade></facades>");
+			FacadeManager.screenFacade.addScreen(EScreenType.DEMO_SCREEN);
+			Dispatch("Global.scene_loaded");
+			Listener game = Listen("HeroFactory.triggerCompleteRestartOfTutorial");
+			Dispatch("HeroFactory.showDemoScreen");
+			TestGame.FramesUntil(() => Time.timeScale == 0f);
+			Click("Exit");
+			TestGame.FramesUntil(() => game.Heard("triggerCompleteRestartOfTutorial"));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(Visible(EScreenType.DEMO_SCREEN));
+		}
+
+		[Fact]
+		public void HeroSelectBarsShowTheSelectedHerosStats()
+		{
+			Boot();
+			Dispatch("HeroFactory.showHeroSelect");
+			Data("events.HF_Character_Select.selectHero.hero").Value.String = "Furno";
+			Dispatch("HF_Character_Select.selectHero");
+			EngineHost.Wait(2f);
+			Avatar furno = Player["Furno"];
+			HeroItemFacade items = FacadeManager.dataFacade.heroItemFacade;
+			float[] expected = { (float)furno.Armour / items.highestArmour, (float)furno.Repair / items.highestRepair, (float)furno.LongDamage / items.highestGunDamage,
+				(float)furno.Range / items.highestGunRange, (float)furno.ShortDamage / items.highestMeleeDamage, (float)furno.Attack / items.highestMeleeAttack };
+			float[] drawn = EngineHost.Drawn.Where(r => r.style == "charStatBar").Select(r => r.rect.width).ToArray();
+			Assert.Equal(expected.Select(v => Math.Round(114f * v)).OrderBy(v => v), drawn.Select(v => Math.Round((double)v)).OrderBy(v => v));
+		}
+
+		[Fact]
+		public void HeroSelectModifyOpensTheManagerAndBackSavesAndLeaves()
+		{
+			SignedIn(service =>
+			{
+				Listener area = Listen("HeroFactory.deactivateCurrentArea");
+				Dispatch("HeroFactory.showHeroSelect");
+				Click("Modify");
+				TestGame.FramesUntil(() => Visible(EScreenType.HERO_MANAGER));
+				Dispatch("HeroFactory.showHeroSelect");
+				Click("Back");
+				TestGame.FramesUntil(() => Visible(EScreenType.HERO_FACTORY));
+				Assert.False(Visible(EScreenType.HERO_SELECT));
+				Assert.True(area.Heard("deactivateCurrentArea"));
+				TestGame.FramesUntil(() => service.LastSave != null);
+			});
 		}
 	}
 }
