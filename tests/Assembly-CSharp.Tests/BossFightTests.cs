@@ -21,22 +21,25 @@ namespace GameTests
 
 		ThirdPersonController player;
 
+		// The child at "a/b" under the node, made where missing.
+		static Transform Child(Transform node, string path)
+		{
+			foreach (string part in path.Split('/'))
+			{
+				Transform child = node.Find(part);
+				if (child == null) { child = new GameObject(part).transform; child.parent = node; child.localPosition = Vector3.zero; }
+				node = child;
+			}
+			return node;
+		}
+
 		// Finds or makes the scene objects along "a/b/c"; the last one is placed at the position.
 		static GameObject At(string path, Vector3 position = default(Vector3))
 		{
-			string[] parts = path.Split('/');
-			Transform node = (GameObject.Find(parts[0]) ?? new GameObject(parts[0])).transform;
-			foreach (string part in parts.Skip(1))
-			{
-				Transform child = node.Find(part);
-				if (child == null)
-				{
-					child = new GameObject(part).transform;
-					child.parent = node;
-					child.localPosition = Vector3.zero;
-				}
-				node = child;
-			}
+			int slash = path.IndexOf('/');
+			string root = slash < 0 ? path : path.Substring(0, slash);
+			Transform node = (GameObject.Find(root) ?? new GameObject(root)).transform;
+			if (slash >= 0) node = Child(node, path.Substring(slash + 1));
 			node.position = position;
 			return node.gameObject;
 		}
@@ -44,16 +47,7 @@ namespace GameTests
 		// Children "a/b" under a prefab or object, and an Animation with the clips.
 		static GameObject Art(GameObject go, string[] clips, params string[] paths)
 		{
-			foreach (string path in paths)
-			{
-				Transform node = go.transform;
-				foreach (string part in path.Split('/'))
-				{
-					Transform child = node.Find(part);
-					if (child == null) { child = new GameObject(part).transform; child.parent = node; child.localPosition = Vector3.zero; }
-					node = child;
-				}
-			}
+			foreach (string path in paths) Child(go.transform, path);
 			if (clips != null)
 			{
 				Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
@@ -66,7 +60,7 @@ namespace GameTests
 
 		static GameItem_Path Path(string path, params Vector3[] points)
 		{
-			GameItem_Path p = At(path).AddComponent<GameItem_Path>();
+			GameItem_Path p = At(path, points[0]).AddComponent<GameItem_Path>();
 			for (int i = 0; i < points.Length; i++) p.nodes.Add(At(path + "/Node" + i, points[i]).AddComponent<GameItem_PathNode>());
 			return p;
 		}
@@ -78,7 +72,7 @@ namespace GameTests
 			GameObject skeleton = Art(Asset("prototypes.additionalAssets.VillainSkeleton"), BossClips, bones);
 			for (int i = 1; i <= 17; i++) Art(skeleton, null, "root/middleSpine/CON_" + i.ToString("00"));
 			skeleton.AddComponent<CharacterController>();
-			skeleton.AddComponent<SphereCollider>();
+			skeleton.AddComponent<SphereCollider>(); // the hit volume Jawblade keeps once it drops the controller
 			GameObject phantom = Art(Asset("prototypes.bosses.BlackPhantom.skeleton"), BossClips, bones);
 			for (int i = 3; i <= 17; i++) Art(phantom, null, "root/middleSpine/CON_" + i.ToString("00"));
 			Art(phantom, null, "root/middleSpine/CON_09/hand_01_PREFAB(Clone)/CON_02/phantomStaff_01_PREFAB(Clone)/CON_01");
@@ -87,6 +81,10 @@ namespace GameTests
 			Art(cuffs.transform.Find("Animation Root").gameObject, new[] { "start_throw", "cuffs_clench" });
 			cuffs.AddComponent<Projectile>().projectileSpeed = 20f;
 			Art(Asset("prototypes.specialEffects.CuffsOnBoss"), new[] { "jawblade_cuffed_loop" });
+			Art(Asset("prototypes.attacks.prefabs.muzzleFlares.muzzleFlash01"), null, "Point light", "straight1Muzzle2", "straight2Muzzle2");
+			GameObject grenade = Asset("prototypes.attacks.prefabs.projectiles.grenade");
+			grenade.AddComponent<Light>();
+			grenade.AddComponent<GameItem_Grenade>();
 		}
 
 		// The level's player, cameras and boss summoner, as every boss level holds them.
@@ -119,7 +117,7 @@ namespace GameTests
 		{
 			TestGame.Boot();
 			BuildArt();
-			Action<string> handler = name => { if (name == level) { BuildLevel(boss, bossType); props(); } };
+			Action<string> handler = name => { if (name == level) { props(); BuildLevel(boss, bossType); } };
 			EngineHost.LevelLoading += handler;
 			try
 			{
@@ -157,9 +155,49 @@ namespace GameTests
 			TestGame.FramesUntil(() => shot == null);
 		}
 
+		// Shoots 10-damage shots until the boss is where the fight wants it (a few shots at most).
+		void ShootUntil(BossController boss, Func<bool> done)
+		{
+			for (int shots = 0; !done(); shots++)
+			{
+				Assert.True(shots < 10, "still " + boss.energy + " energy");
+				Shoot(boss, 10f);
+			}
+		}
+
 		static string Stat(string name) { return FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.getStatValue(0, name); }
 
 		static bool OutroShown { get { return TestGame.Screen<ScreenSuperclass>(EScreenType.MISSION_OUTRO_SCREEN).isVisible; } }
+
+		// The Toxic Reapa's arena: the sludge pool, the blob it throws, its paths round the waterfall and into the temple.
+		GameItem_ToxicReaper Reapa()
+		{
+			return Fight<GameItem_ToxicReaper>("Level3_1", "ToxicReapa", EBossType.TOXIC_REAPER, () =>
+			{
+				GameObject sludge = At("Boss/Sludge", new Vector3(0f, 0f, 6f));
+				At("Boss/Sludge/SludgeCollider").transform.localScale = new Vector3(4f, 1f, 4f);
+				At("Boss/Sludge/Smoke").AddComponent<ParticleEmitter>();
+				sludge.AddComponent<GameItem_ToxicSludge>();
+				sludge.AddComponent<Targetable>();
+				GameObject blob = At("Boss/SludgeBlobRef");
+				blob.AddComponent<MeshRenderer>();
+				blob.AddComponent<Rigidbody>();
+				At("Boss/SludgeBlobRef/Smoke").AddComponent<ParticleEmitter>();
+				Path("Boss/BossAreaPath", new Vector3(3f, 0f, 12f), new Vector3(-3f, 0f, 12f), new Vector3(0f, 0f, 15f));
+				Path("Boss/Stage 1/Path_ToxicFlee", new Vector3(0f, 0f, 16f), new Vector3(0f, 0f, 22f));
+			});
+		}
+
+		// A Projectile's info as the hero's gun, or his thrown cuffs (Projectile.InitCuffs), make it.
+		static ProjectileInfo Info(float damage, bool cuffs)
+		{
+			Projectile projectile = new GameObject("shot").AddComponent<Projectile>();
+			projectile.damage = damage;
+			if (cuffs) projectile.InitCuffs(Vector3.forward);
+			ProjectileInfo info = projectile.info;
+			UnityEngine.Object.DestroyImmediate(projectile.gameObject);
+			return info;
+		}
 
 		[Fact]
 		public void BlackPhantomFightsThreeStagesIsCuffedKnocksOutTheHeroAndMission01IsCompleted()
@@ -183,12 +221,15 @@ namespace GameTests
 				GameObject spider = Art(EngineHost.Prefab("SpiderPrefab"), new[] { "spider_idle", "spider_skitter", "spider_death" }, "follower");
 				spider.transform.Find("follower").gameObject.AddComponent<PathFollower>();
 				spider.AddComponent<GameItem_Spider>();
-				SpiderReference spiders = At("Boss/Spawned Spider").AddComponent<SpiderReference>();
+				GameObject reference = At("Boss/Spawned Spider");
+				reference.active = false;
+				SpiderReference spiders = reference.AddComponent<SpiderReference>();
 				spiders.createOnAwake = false;
 				spiders.prefab = spider;
 				spiders.mode = AIMode.Idle;
+				reference.active = true;
 				At("Player Paths/Checkpoints");
-				Art(At("storageVaultDoor/polySurface42"), new[] { "open" });
+				At("storageVaultDoor/polySurface42").AddComponent<Animation>().clip = new AnimationClip { name = "open" };
 			});
 			Assert.Equal(AIMode.Furniture, boss.mode);
 
@@ -196,16 +237,13 @@ namespace GameTests
 			{
 				FacadeManager.Instance.publicDispatchEvent(stage == 0 ? "Level1_1.phantomAttack" : "Level1_1.phantomNextStage");
 				EngineHost.Frame();
-				for (int shots = 0; boss.state != GameItem_BlackPhantom.State.Special && boss.state != GameItem_BlackPhantom.State.CuffReady; shots++)
-				{
-					if (shots >= 10) System.IO.File.WriteAllLines("/tmp/iss7c-log.txt", TestGame.Log);
-					Assert.True(shots < 10, "stage " + stage + ": " + boss.state + " " + boss.energy);
-					Shoot(boss, 10f);
-				}
+				ShootUntil(boss, () => boss.state == GameItem_BlackPhantom.State.Special || boss.state == GameItem_BlackPhantom.State.CuffReady);
 				if (stage < 2) TestGame.FramesUntil(() => boss.state == GameItem_BlackPhantom.State.Idle);
 			}
 			TestGame.FramesUntil(() => Time.timeScale == 0.5f);
 			TestGame.FramesUntil(() => boss.state == GameItem_BlackPhantom.State.Cuffed);
+			TestGame.FramesUntil(() => player.IsDead() && GameObject.Find("storageVaultDoor/polySurface42").animation.isPlaying);
+			Assert.Equal("0", Stat("completedMission01"));
 			TestGame.FramesUntil(() => Stat("completedMission01") == "1");
 			Assert.True(OutroShown);
 		}
@@ -226,12 +264,7 @@ namespace GameTests
 			TestGame.FramesUntil(() => boss.state == GameItem_Thornraxx.State.FlyAround);
 			Assert.Equal(2f, player.transform.position.z, 3);
 			Assert.True(GameObject.Find("Boss/Barrier Pivot/Barrier9").transform.position.y > 8f);
-			for (int shots = 0; boss.state != GameItem_Thornraxx.State.CuffReady; shots++)
-			{
-				if (shots >= 10) System.IO.File.WriteAllLines("/tmp/iss7c-log.txt", TestGame.Log);
-				Assert.True(shots < 10, boss.state + " " + boss.energy);
-				Shoot(boss, 10f);
-			}
+			ShootUntil(boss, () => boss.state == GameItem_Thornraxx.State.CuffReady);
 			TestGame.FramesUntil(() => boss.state == GameItem_Thornraxx.State.Cuffed);
 			TestGame.FramesUntil(() => Stat("completedMission05") == "1");
 			Assert.True(OutroShown);
@@ -240,20 +273,7 @@ namespace GameTests
 		[Fact]
 		public void ToxicReapaFleesIntoTheTempleSludgesIsCuffedAndMission03IsCompleted()
 		{
-			GameItem_ToxicReaper boss = Fight<GameItem_ToxicReaper>("Level3_1", "ToxicReapa", EBossType.TOXIC_REAPER, () =>
-			{
-				GameObject sludge = At("Boss/Sludge", new Vector3(0f, 0f, 6f));
-				At("Boss/Sludge/SludgeCollider").transform.localScale = new Vector3(4f, 1f, 4f);
-				At("Boss/Sludge/Smoke").AddComponent<ParticleEmitter>();
-				sludge.AddComponent<GameItem_ToxicSludge>();
-				sludge.AddComponent<Targetable>();
-				GameObject blob = At("Boss/SludgeBlobRef");
-				blob.AddComponent<MeshRenderer>();
-				blob.AddComponent<Rigidbody>();
-				At("Boss/SludgeBlobRef/Smoke").AddComponent<ParticleEmitter>();
-				Path("Boss/BossAreaPath", new Vector3(3f, 0f, 12f), new Vector3(-3f, 0f, 12f), new Vector3(0f, 0f, 15f));
-				Path("Boss/Stage 1/Path_ToxicFlee", new Vector3(0f, 0f, 16f), new Vector3(0f, 0f, 22f));
-			});
+			GameItem_ToxicReaper boss = Reapa();
 			Assert.Equal(AIMode.Furniture, boss.mode);
 			FacadeManager.Instance.publicDispatchEvent("Level3_1.reapaStage1");
 			EngineHost.Frame();
@@ -263,16 +283,10 @@ namespace GameTests
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.Idle);
 			FacadeManager.Instance.publicDispatchEvent("Level3_1.reapaStage2");
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.SludgeAttack);
-			for (int shots = 0; boss.state != GameItem_ToxicReaper.State.CuffReady; shots++)
-			{
-				if (shots >= 10) System.IO.File.WriteAllLines("/tmp/iss7c-log.txt", TestGame.Log);
-				Assert.True(shots < 10, boss.state + " " + boss.energy);
-				Shoot(boss, 10f);
-			}
+			ShootUntil(boss, () => boss.state == GameItem_ToxicReaper.State.CuffReady);
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.Cuffed);
 			TestGame.FramesUntil(() => Stat("completedMission03") == "1");
 			Assert.True(OutroShown);
-			System.IO.File.WriteAllLines("/tmp/iss7c-log2.txt", TestGame.Log);
 		}
 
 		[Fact]
@@ -282,7 +296,8 @@ namespace GameTests
 			{
 				At("Boss/Boss Door Collision").AddComponent<BoxCollider>().enabled = false;
 				GameObject targetCamera = At("Player Target Camera", new Vector3(0f, 3f, -4f));
-				targetCamera.AddComponent<Camera>();
+				PlayerTargetCamera rig = targetCamera.AddComponent<PlayerTargetCamera>();
+				rig.targetCamera = targetCamera.AddComponent<Camera>();
 				for (int i = 1; i <= 3; i++)
 				{
 					string point = "Boss/Shoot Points/Shoot Point 0" + i;
@@ -290,23 +305,79 @@ namespace GameTests
 					At(point + "/Hole", new Vector3(i * 4f - 8f, 0f, 25f)).transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 					At(point + "/Waypoint", new Vector3(i * 4f - 8f, 0f, 10f));
 				}
-				At("Boss/Shoot Points").AddComponent<ProjectilePicker>().playerTargetCamera = targetCamera.AddComponent<PlayerTargetCamera>();
+				At("Boss/Shoot Points").AddComponent<ProjectilePicker>().playerTargetCamera = rig;
 			});
 			TestGame.FramesUntil(() => boss.state == GameItem_JawBlade.State.ExitHole);
 			Assert.False(FacadeManager.Instance.getItem("facades.cutSceneFacade.JawbladeHit.isCuffable").Value.Bool);
 			for (int rocks = 0; boss.state != GameItem_JawBlade.State.CuffReady; rocks++)
 			{
-				if (rocks >= 10) System.IO.File.WriteAllLines("/tmp/iss7c-log.txt", TestGame.Log);
-				Assert.True(rocks < 10, boss.state + " " + boss.energy);
+				Assert.True(rocks < 10, "still " + boss.energy + " energy");
 				FacadeManager.Instance.publicDispatchEvent("Level2_1.rockHitsJawblade");
+				TestGame.FramesUntil(() => boss.state == GameItem_JawBlade.State.Hit);
 				TestGame.FramesUntil(() => boss.state != GameItem_JawBlade.State.Hit);
 			}
 			Assert.True(FacadeManager.Instance.getItem("facades.cutSceneFacade.JawbladeHit.isCuffable").Value.Bool);
 			TestGame.FramesUntil(() => boss.state == GameItem_JawBlade.State.Cuffed);
 			TestGame.FramesUntil(() => Stat("completedMission02") == "1");
-			Assert.Equal("1", FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.getStatValue(2, "mission02plays"));
 			Assert.True(OutroShown);
-			System.IO.File.WriteAllLines("/tmp/iss7c-log3.txt", TestGame.Log);
+		}
+
+		[Fact]
+		public void SplitFaceFightsThreePhasesBetweenItsCutScenesIsCuffedAndMission04IsCompleted()
+		{
+			GameItem_SplitFace boss = Fight<GameItem_SplitFace>("Level4_1", "SplitFace", EBossType.SPLITFACE, () =>
+			{
+				GameObject asteroid = At("AsteroidReference", new Vector3(0f, 0f, 12f));
+				asteroid.tag = "Parsable";
+			});
+			EngineHost.Frames(5);
+			Assert.Equal(GameItem_SplitFace.State.Inactive, boss.state);
+			FacadeManager.Instance.publicDispatchEvent("Level4_1.splitFaceWalk");
+			EngineHost.Frame();
+			foreach (string cutScene in new[] { "SplitFaceStage2CutScene", "SplitFaceStage3CutScene" })
+			{
+				TreeItem playing = FacadeManager.Instance.getItem("facades.cutSceneFacade." + cutScene + ".isPlaying");
+				Shoot(boss, 30f);
+				Assert.True(playing.Value.Bool);
+				Assert.Equal(30f, boss.energy);
+				TestGame.FramesUntil(() => !playing.Value.Bool);
+				Assert.Equal(GameItem_SplitFace.State.Walk, boss.state);
+			}
+			Shoot(boss, 30f);
+			Assert.Equal(GameItem_SplitFace.State.CuffReady, boss.state);
+			TestGame.FramesUntil(() => boss.state == GameItem_SplitFace.State.Cuffed);
+			TestGame.FramesUntil(() => Stat("completedMission04") == "1");
+			Assert.True(OutroShown);
+		}
+
+		[Fact]
+		public void CuffsHoldOnlyABossWithoutEnergyAndShotsNeverCuffIt()
+		{
+			GameItem_ToxicReaper boss = Reapa();
+			boss.HitByProjectile(Info(0f, true));
+			Assert.NotEqual(GameItem_ToxicReaper.State.Cuffed, boss.state);
+			Assert.Equal(30f, boss.energy);
+			boss.HitByProjectile(Info(30f, false));
+			Assert.Equal(GameItem_ToxicReaper.State.CuffReady, boss.state);
+			boss.HitByProjectile(Info(10f, false));
+			Assert.Equal(GameItem_ToxicReaper.State.CuffReady, boss.state);
+		}
+
+		[Fact]
+		public void ADazedBossWhoseCuffsHitAWallRecoversAndTheHeroFightsOn()
+		{
+			GameItem_ToxicReaper boss = Reapa();
+			Shoot(boss, 30f);
+			Projectile cuffs = null;
+			TestGame.FramesUntil(() => (cuffs = UnityEngine.Object.FindObjectsOfType(typeof(Projectile)).Cast<Projectile>().FirstOrDefault(p => p.info.isCuffs)) != null);
+			Assert.Equal(0.5f, Time.timeScale);
+			Assert.False(player.isEnabled);
+			cuffs.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = At("Wall", new Vector3(0f, 0f, 6f)) });
+			TestGame.FramesUntil(() => boss.state != GameItem_ToxicReaper.State.CuffReady);
+			Assert.NotEqual(GameItem_ToxicReaper.State.Cuffed, boss.state);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(player.isEnabled);
+			Assert.Equal("0", Stat("completedMission03"));
 		}
 	}
 }

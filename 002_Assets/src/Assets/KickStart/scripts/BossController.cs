@@ -88,6 +88,12 @@ public abstract class BossController : NPCController
 			Time.timeScale = 1f;
 			player.KillFlyingCuffs();
 			cuffCamera.camera.enabled = false;
+
+			// the throw took the hero's control away
+			if (cuffsThrown)
+			{
+				player.EnableController();
+			}
 		}
 
 		cuffsTimedOut = false;
