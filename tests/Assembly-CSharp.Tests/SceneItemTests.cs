@@ -554,7 +554,7 @@ namespace GameTests
 		}
 
 		// an action area prefab as the scene's ActionAreaReference points at it, with the can/can't visuals and the locked pop-up
-		static ActionAreaReference ActionArea(string name, EActionType type, int level, Vector3 at)
+		static ActionAreaReference ActionArea(string name, EActionType type, int level, Vector3 at, Transform target = null)
 		{
 			GameObject prefab = EngineHost.Prefab("ActionArea");
 			GameItem_ActionArea area = prefab.AddComponent<GameItem_ActionArea>();
@@ -563,11 +563,12 @@ namespace GameTests
 			area.canJumpObject = EngineHost.Prefab("CanJump"); area.cantJumpObject = EngineHost.Prefab("CantJump");
 			area.canClimbObject = EngineHost.Prefab("CanClimb"); area.cantClimbObject = EngineHost.Prefab("CantClimb");
 			area.canClimbObject.AddComponent<MeshFilter>(); area.cantClimbObject.AddComponent<MeshFilter>();
+			area.canAttackObject = EngineHost.Prefab("CanAttack"); area.cantAttackObject = EngineHost.Prefab("CantAttack");
 			area.reqX = EngineHost.Prefab("ReqX");
 			Obj("Level", area.reqX.transform, typeof(MeshRenderer));
 			GameObject go = Obj(name);
 			go.transform.position = at;
-			return Add<ActionAreaReference>(go, r => { r.prefab = prefab; r.actionType = type; r.itemLevelNeeded = level; });
+			return Add<ActionAreaReference>(go, r => { r.prefab = prefab; r.actionType = type; r.itemLevelNeeded = level; r.shootTarget = target; });
 		}
 
 		// a zib camera where the help pop-up looks for one already made, under the camera manager's attachment point
@@ -617,6 +618,45 @@ namespace GameTests
 			climb.LastInstance.transform.Find("trigger").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<CharacterController>());
 			EngineHost.Frame();
 			Assert.True(player.animation.IsPlaying("jump_vertical"));
+		}
+
+		[Fact]
+		public void ShootAndMeleeAreasHoldTheirTargetsUntilTheWeaponsAreUpgraded()
+		{
+			GameObject player = null;
+			Targetable shotTarget = null, smashTarget = null;
+			ActionAreaReference shoot = null, melee = null;
+			Level("Level1_1", () =>
+			{
+				player = Player(Vector3.zero);
+				shotTarget = Obj("GooValve", null, typeof(Targetable)).GetComponent<Targetable>();
+				smashTarget = Obj("GooWall", null, typeof(Targetable)).GetComponent<Targetable>();
+				shoot = ActionArea("Valve", EActionType.SHOOT, 2, new Vector3(0, 0, 2), shotTarget.transform);
+				melee = ActionArea("Wall", EActionType.MELEE, 2, new Vector3(50, 0, 0), smashTarget.transform);
+			});
+			ZibCam();
+			GameItem_PlayerSkeleton skeleton = player.GetComponent<GameItem_PlayerSkeleton>();
+			EngineHost.Frames(3);
+			Assert.False(shotTarget.isActiveTarget);
+			Assert.Contains("Log: PLAYING CUTSCENE: LockedShootCutScene", TestGame.Log);
+			Assert.Equal(skeleton.longRangedHeroItem.name, Data("events.HeroFactory.lockedShootMessage.itemId").Value.String);
+			Assert.True(Within(2f, () => Shown("Your weapon needs upgrading to break this.")));
+			Dismiss();
+			player.transform.position = new Vector3(50, 0, -2);
+			Assert.True(Within(2f, () => TestGame.Log.Contains("Log: PLAYING CUTSCENE: LockedMeleeCutScene")));
+			Assert.False(smashTarget.isActiveTarget);
+			Assert.True(Within(2f, () => Shown("Your melee weapon needs upgrading to smash this.")));
+
+			foreach (HeroItem item in new[] { skeleton.longRangedHeroItem, skeleton.shortRangedHeroItem }) item.state.levelUp(item.state.currentCharIndex);
+			SceneEvent(shoot.gameObject, "Upgraded");
+			SceneEvent(melee.gameObject, "Upgraded");
+			EngineHost.Frame();
+			Assert.True(smashTarget.isActiveTarget && smashTarget.isMeleeOnly);
+			Assert.False(shotTarget.isActiveTarget);
+			player.transform.position = Vector3.zero;
+			EngineHost.Frame();
+			Assert.True(shotTarget.isActiveTarget);
+			Assert.False(smashTarget.isActiveTarget);
 		}
 
 		[Fact]

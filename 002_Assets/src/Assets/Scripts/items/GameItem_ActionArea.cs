@@ -105,7 +105,7 @@ using UnityEngine;
 				zibLockedExplanation();
 			}
 			
-			if (actionType == EActionType.JUMP || actionType == EActionType.MELEE){
+			if (actionType == EActionType.SHOOT || actionType == EActionType.MELEE){
 				if (shootTargetable != null){
 					shootTargetable.isActiveTarget = isWithinInner && isAbleToAction;
 				}
