@@ -40,14 +40,20 @@ public class StateServiceServer
 			HttpListenerContext context;
 			try { context = listener.GetContext(); }
 			catch (Exception) { return; }
-			string reply;
-			try { reply = Answer(context.Request); }
-			catch (Exception e) { context.Response.StatusCode = 500; reply = e.Message; }
-			byte[] bytes = Encoding.UTF8.GetBytes(reply);
-			context.Response.ContentType = "text/xml; charset=utf-8";
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			try { Reply(context); }
+			catch (Exception) { }	// a request cut off by Stop() fails that request only
 		}
+	}
+
+	void Reply(HttpListenerContext context)
+	{
+		string reply;
+		try { reply = Answer(context.Request); }
+		catch (Exception e) { context.Response.StatusCode = 500; reply = e.Message; }
+		byte[] bytes = Encoding.UTF8.GetBytes(reply);
+		context.Response.ContentType = "text/xml; charset=utf-8";
+		context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+		context.Response.Close();
 	}
 
 	string Answer(HttpListenerRequest request)

@@ -244,6 +244,7 @@ namespace GameTests
 			WithService((service, port) =>
 			{
 				ResearchAndDevelopmentFacade rnd = FacadeManager.dataFacade.rndFacade;
+				TestGame.FramesUntil(() => service.LastSave != null);	// the boot's scene-load save first: two saves in flight may arrive in either order
 				Assert.True(rnd.startResearch(0, "gun01"));
 				Assert.True(rnd.slotIsResearching(0));
 				Assert.InRange(rnd.getSlotResearchSecondsRemaining(0), 115f, 120f);	// level 1 to 2: two minutes
