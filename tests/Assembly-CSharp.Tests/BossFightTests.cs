@@ -259,7 +259,10 @@ namespace GameTests
 				camera.AddComponent<OrbitCamera>();
 				At("Player Paths/Checkpoints/Boss Checkpoint", new Vector3(0f, 0f, 2f));
 				for (int i = 0; i < 10; i++) At("Boss/Barrier Pivot/Barrier" + i, new Vector3(i - 5f, 0f, 20f));
+				foreach (string item in new[] { "chest01", "helmet01", "sword01", "gun01", "foot01" })
+					FacadeManager.dataFacade.heroItemFacade[item].state.setLevel("Rocka", 3);
 			});
+			Assert.Equal(30f * 1.2f, boss.energy, 3);	// the hero's items two levels up make the boss a fifth stronger
 			TestGame.FramesUntil(() => TestGame.Screen<ScreenSuperclass>(EScreenType.BOSS_SCREEN_THORNRAXX).isVisible);
 			TestGame.FramesUntil(() => boss.state == GameItem_Thornraxx.State.FlyAround);
 			Assert.Equal(2f, player.transform.position.z, 3);

@@ -365,8 +365,8 @@ namespace GameTests
 					Assert.Contains(pickup.name, new[] { "smallScore", "dropScore" });
 					Assert.True(pickup.rigidbody.velocity.y >= 4f);
 				}
-			EngineHost.Frame();
-			Assert.Null(health.rigidbody);	// a placed pickup stays still
+			EngineHost.Frames(5);
+			Assert.Equal(new Vector3(1, 2, 3), health.transform.position);	// a placed pickup stays still
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace GameTests
 		}
 
 		// a hero skeleton with the bones, connectors and components its scripts look up
-		static GameObject Skeleton(string name, Transform parent, Vector3 at)
+		internal static GameObject Skeleton(string name, Transform parent, Vector3 at)
 		{
 			GameObject skeleton = Parsable(name, parent);
 			skeleton.layer = LayerMask.NameToLayer("Player");
@@ -113,11 +113,11 @@ namespace GameTests
 		}
 
 		// boots the game, which loads the HeroFactory level built here; the frames after it run the scene's Start
-		static void Boot(bool tutorial = false)
+		static void Boot(bool tutorial = false, int statePort = 0)
 		{
 			Action<string> build = level => { if (level == "HeroFactory") BuildHub(); };
 			EngineHost.LevelLoading += build;
-			try { TestGame.Boot(); }
+			try { TestGame.Boot(statePort); }
 			finally { EngineHost.LevelLoading -= build; }
 			FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.IsPlayerDoingTutorial = tutorial;
 			EngineHost.Frames(2);
@@ -263,7 +263,11 @@ namespace GameTests
 		[Fact]
 		public void RedeemConsoleSkipsItsBarInTheTutorialElseItsButtonOpensCodeEntryAndItsColliderToggles()
 		{
-			Boot(tutorial: true);
+			int port = TestGame.FreePort();
+			StateServiceServer service = new StateServiceServer(port, "Player1");
+			service.Start();
+			try { Boot(tutorial: true, statePort: port); TestGame.FramesUntil(() => FacadeManager.webServiceFacade.IsSignedIn); }
+			finally { service.Stop(); }
 			GameItem_HeroFactoryArea area = Area(controller.redeemCodeScreenArea);
 			Enter(area, player);
 			Assert.False(Visible(EScreenType.ENTER_CODE_ENTRY_BAR));
@@ -272,10 +276,17 @@ namespace GameTests
 			Enter(area, player);
 			Assert.True(Visible(EScreenType.ENTER_CODE_ENTRY_BAR));
 
-			Button("HFRedeemConsole_Main", "EnterCodeBtn");
+			// signed in, one Return on the bar's Enter code activates the console, which opens code entry, and submits nothing
+			TestGame.FramesUntil(() => Drawn("Enter code"));
+			EngineHost.PressKey(KeyCode.Return);
 			EngineHost.Frame();
-			Assert.True(Visible(EScreenType.ENTER_CODE_SCREEN));
+			EngineHost.ReleaseKey(KeyCode.Return);
+			TestGame.FramesUntil(() => Visible(EScreenType.ENTER_CODE_SCREEN));
 			Assert.False(Controllable(player));
+			Assert.True(area.mainLight.intensity > 0f);
+			EngineHost.Frames(5);
+			Assert.Equal("0", FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.getStatValue(0, "codesEntered"));
+			Assert.True(Visible(EScreenType.ENTER_CODE_SCREEN));
 
 			Collider console = Find(controller.redeemCodeScreenArea, "Area/HFRedeemConsole_Main").GetComponent<Collider>();
 			Button("HFRedeemConsole_Main", "colliderOff");

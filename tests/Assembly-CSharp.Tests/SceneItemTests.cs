@@ -455,7 +455,10 @@ namespace GameTests
 			stats.incrementInt("canMachineClicks", 84, 0);
 			Assert.Empty(Pickups("smallScore"));
 			machine.SendMessage("OnMouseUp");
-			Assert.Single(Pickups("smallScore"));
+			GameObject payout = Pickups("smallScore").Single();
+			Vector3 at = payout.transform.position;
+			EngineHost.Wait(2f);
+			Assert.True(payout.transform.position.y < at.y - 1f);	// flung out, it falls
 		}
 
 		[Fact]

@@ -33,28 +33,37 @@ namespace GameTests
 		static TreeItem Data(string path) { return FacadeManager.Instance.getItem(path); }
 		static XMLData Xml { get { return (XMLData)Data("facades.dataFacade.dataServicesFacade.XMLData"); } }
 
-		// the HeroFactory level as its scene holds what the screens look up: the main camera and the camera manager
+		// a level as its scene holds what the screens look up: the main camera with its music source and the camera manager; a mission's the hero too
 		static void BuildScene(string level)
 		{
 			GameObject camera = new GameObject("Main Camera");
 			camera.AddComponent<Camera>();
 			camera.tag = "MainCamera";
+			GameObject music = new GameObject("Primary Music Source");
+			music.transform.parent = camera.transform;
+			music.AddComponent<AudioSource>();
 			new GameObject("CameraManager").tag = "Parsable";
+			if (level != "HeroFactory") HubTests.Skeleton("PlayerSkeleton_03", null, Vector3.zero);
 		}
 
-		// boots with that scene and waits until the boot's transition has gone; the zib camera prefab stands where its asset would
+		// boots with that scene and waits until the boot's transition has gone; the data's zib camera placeholder gets what its art holds
 		static void Boot(int statePort = 0)
 		{
-			EngineHost.LevelLoading += BuildScene;
-			try { TestGame.Boot(statePort); }
-			finally { EngineHost.LevelLoading -= BuildScene; }
-			GameObject zibCam = EngineHost.Prefab("ZibCam_PREFAB");
+			WithScenes(() => TestGame.Boot(statePort));
+			GameObject zibCam = Data("prototypes.additionalAssets.ZibCam").Value.GameObject;
 			zibCam.AddComponent<Camera>();
 			GameObject zib = new GameObject("zib");
 			zib.transform.parent = zibCam.transform;
 			zib.AddComponent<Animation>();
-			Data("prototypes.additionalAssets.ZibCam").Value.GameObject = zibCam;
 			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
+		}
+
+		// runs the body while the host builds each level loaded as its scene would
+		static void WithScenes(Action body)
+		{
+			EngineHost.LevelLoading += BuildScene;
+			try { body(); }
+			finally { EngineHost.LevelLoading -= BuildScene; }
 		}
 
 		// routes the events to a listener, beside or instead of their shipped targets
@@ -137,23 +146,11 @@ namespace GameTests
 		}
 
 		[Fact]
-		public void EnterCodeEntryBarSignedInOpensCodeEntry()
-		{
-			SignedIn(service =>
-			{
-				TestGame.FramesUntil(() => FacadeManager.webServiceFacade.IsSignedIn);
-				Dispatch("HeroFactory.showEnterCodeEntryBar");
-				Click("Enter code");
-				TestGame.FramesUntil(() => Visible(EScreenType.ENTER_CODE_SCREEN));
-			});
-		}
-
-		[Fact]
 		public void RefusedCodeShowsTheErrorScreenAndKeepsTheCode()
 		{
 			SignedIn(service =>
 			{
-				Dispatch("HeroFactory.enterCodeScreenBtn");
+				Dispatch("HeroFactory.showCodeEntryScreen");
 				TestGame.FramesUntil(() => Drawn("Submit"));
 				EngineHost.TypeText("ABCD-1234");
 				EngineHost.Frame();
@@ -168,7 +165,7 @@ namespace GameTests
 		public void CodeSuccessHandlerShowsTheConfirmationWithThePoints()
 		{
 			Boot();
-			Dispatch("HeroFactory.enterCodeScreenBtn");
+			Dispatch("HeroFactory.showCodeEntryScreen");
 			EnterCodeScreen screen = TestGame.Screen<EnterCodeScreen>(EScreenType.ENTER_CODE_SCREEN);
 			TestGame.FramesUntil(() => Drawn("Submit"));
 			screen.onCodeValidateSucess();
@@ -183,7 +180,7 @@ namespace GameTests
 			Player.IsPlayerDoingTutorial = true;
 			for (int i = 0; i < 2; i++)
 			{
-				Dispatch("HeroFactory.enterCodeScreenBtn");
+				Dispatch("HeroFactory.showCodeEntryScreen");
 				EngineHost.Wait(5f);
 				Key(KeyCode.Return);
 				TestGame.FramesUntil(() => Visible(i == 0 ? EScreenType.HERO_POINT_CONFIRMATION_SCREEN : EScreenType.HERO_POINT_ERROR_SCREEN));
@@ -272,6 +269,11 @@ namespace GameTests
 		{
 			Boot();
 			Dispatch("HeroFactory.showStatisticsScreen");
+			TestGame.FramesUntil(() => Drawn("Codes entered"));	// statistics by their names
+			Click("Achievements");
+			Rect row = EngineHost.Drawn.First(r => r.text == "Secret hunter").rect;
+			EngineHost.SetMouse(row.x, row.y);
+			TestGame.FramesUntil(() => Drawn("Find 15 secrets"));	// hovering an achievement describes it
 			Click(">");
 			Assert.True(Drawn("Hero Factory Storage"));
 			Click("<");
@@ -288,6 +290,9 @@ namespace GameTests
 			TestGame.FramesUntil(() => FacadeManager.screenFacade.isHelpDialogShowing());
 			Assert.True(Drawn("First message"));
 			Assert.False(Drawn("Second message"));
+			Camera zibCam = GameObject.Find("ZibCam(Clone)").camera;	// the data's zib camera renders Zib for the message
+			Assert.True(zibCam.enabled);
+			Assert.NotNull(zibCam.targetTexture);
 			Click("OK");
 			TestGame.FramesUntil(() => Drawn("Second message"));
 		}
@@ -439,9 +444,26 @@ namespace GameTests
 			Click("Launch");
 			TestGame.FramesUntil(() => Visible(EScreenType.MISSION_BRIEFING_SCREEN));
 			Assert.Equal("Level1_1", Player.getItem("currentMission").Value.String);
-			Click("Launch");
-			TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			TestGame.FramesUntil(() => Drawn("Black Phantom is loose in the Hero Factory storage. Find him and cuff him."));
+			Points.addHeroPoints(100);
+			WithScenes(() =>
+			{
+				Click("Launch");
+				TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			});
 			Assert.True(FacadeManager.gameSceneFacade.isGameScene());
+
+			// the mission HUD once loaded; the mission's timer runs and the hero's armour repairs
+			TestGame.FramesUntil(() => Visible(EScreenType.HUD_SCREEN) && !Visible(EScreenType.LOADING_SCREEN) && !Visible(EScreenType.TRANSITION_SCREEN));
+			Assert.True(FacadeManager.dataFacade.persistantDataFacade.missionDataFacade.ActivateMission);
+			GameStatsFacade game = FacadeManager.gameSceneFacade.gameStatsFacade;
+			game.removeHealth(5);
+			float time = game.MissionTime, health = game.HealthFloat;
+			EngineHost.Wait(1f);
+			Assert.InRange(game.MissionTime - time, 0.9f, 1.1f);
+			Assert.True(game.HealthFloat > health);
+			Points.addHeroPoints(5);
+			Assert.Equal(5, game.HeroPointsGained);
 		}
 
 		[Fact]
@@ -449,8 +471,16 @@ namespace GameTests
 		{
 			Boot();
 			AudioFacade audio = FacadeManager.audioFacade;
+			AudioSource source = GameObject.Find("Main Camera/Primary Music Source").audio;
+			Assert.True(source.isPlaying);
+			Assert.Equal("music_heroFactory", source.clip.name);
+			Data("facades.audioFacade.sfxVolume").Value.Float = 0.5f;
 			float sfx = audio.sfxVolume, music = audio.musicVolume;
 			Click("Pause");
+			TestGame.FramesUntil(() => Time.timeScale == 0f);	// shown
+			EngineHost.Frame();
+			Assert.False(Drawn("Exit mission"));	// not in the hub
+			Assert.Equal(28 + 15, EngineHost.Drawn.Count(r => r.style == "volPip"));	// the pips as the volumes stand: music full, sound effects half
 			Click("Mute");
 			Assert.True(audio.isMute);
 			Click("Unmute");
@@ -466,8 +496,12 @@ namespace GameTests
 		{
 			Boot();
 			Data("events.HeroFactory.launchMission.scene").Value.String = "Level1_1";
-			Dispatch("HeroFactory.launchMission");
-			TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			WithScenes(() =>
+			{
+				Dispatch("HeroFactory.launchMission");
+				TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			});
+			Assert.Equal("music_level01", GameObject.Find("Main Camera/Primary Music Source").audio.clip.name);
 			Dispatch("CommonGame.pause");
 			Click("Exit mission");
 			TestGame.FramesUntil(() => Visible(EScreenType.MISSION_OUTRO_SCREEN));

@@ -351,6 +351,7 @@ public class GameSceneManager : TreeItem
         dispatchEvent("Global.scene_loaded");
         if (currentSceneIsGame)
         {
+            gameStatsFacade.startLevel();
             dispatchEvent("CommonGame.scene_loaded");
         }
 

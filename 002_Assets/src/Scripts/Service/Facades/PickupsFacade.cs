@@ -37,14 +37,16 @@ public class PickupsFacade : TreeItem
 		if(Debug.isDebugBuild) Debug.Log("PickupsFacade: " + pickups.Count + " pickups");
 	}
 
-	// places a still pickup; null if there is no pickup with this id
+	// places a still pickup (its rigidbody without gravity, for a caller to fling); null if there is no pickup with this id
 	public GameObject spawnPickup(string id, Vector3 pos)
 	{
 		if(!pickups.ContainsKey(id))
 		{
 			return null;
 		}
-		return spawn(pickups[id], pos, Vector3.zero, false);
+		GameObject pickupObject = spawn(pickups[id], pos, Vector3.zero, true);
+		pickupObject.rigidbody.useGravity = false;
+		return pickupObject;
 	}
 
 	// scatters count random pickups of the type from pos; they fall, and time out if their timeout is set
