@@ -260,6 +260,8 @@ namespace GameTests
 			spider.transform.Find("Jaws").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<CharacterController>());
 			Assert.True(FacadeManager.gameSceneFacade.gameStatsFacade.Health < health);
 			TestGame.FramesUntil(() => spider.state != GameItem_Spider.State.Attack);
+			TestGame.FramesUntil(() => spider.transform.position.y == 0f || spider.state == GameItem_Spider.State.Attack);
+			Assert.True(spider.transform.position.y == 0f, "the leap ended at " + spider.transform.position.y);
 
 			int kills = Kills;
 			spider.HitByProjectile(Shot(0.1f));

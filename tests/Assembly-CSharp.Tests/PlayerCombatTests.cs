@@ -174,11 +174,13 @@ namespace GameTests
 			EngineHost.Wait(1f);
 			Assert.False(player.IsJumping());
 			Assert.True(player.transform.position.z > 1f);
+			Assert.Equal(0f, player.transform.position.y, 3);
 
-			float ground = player.transform.position.y;
+			float ground = player.transform.position.y, top = ground;
 			player.gameObject.SendMessage("PlayerVerticalJump", player.transform.position + new Vector3(0, 3, 0));
-			EngineHost.Wait(1f);
-			Assert.True(player.transform.position.y > ground + 2.5f, "rose to " + player.transform.position.y);
+			for (int i = 0; i < 60; i++) { EngineHost.Frame(); top = Mathf.Max(top, player.transform.position.y); }
+			Assert.True(top > ground + 2.5f, "rose to " + top);
+			Assert.Equal(ground, player.transform.position.y, 3);
 		}
 
 		[Fact]

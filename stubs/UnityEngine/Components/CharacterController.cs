@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: CharacterController (Move moves the transform; nothing is in the way, and a move that does not go up lands) and CollisionFlags.
+// Stand-in for the Unity engine: CharacterController (Move moves the transform; no scene is written, so the one floor is the plane y = 0: a move that would end below it stops on it and reports Below, one that ends above it reports none; nothing else is in the way) and CollisionFlags.
 namespace UnityEngine
 {
 	public enum CollisionFlags { None = 0, Sides = 1, Below = 4, CollidedSides = 1, CollidedBelow = 4 }
@@ -11,18 +11,13 @@ namespace UnityEngine
 		public float stepOffset = 0.3f;
 		public bool detectCollisions = true;
 
-		private CollisionFlags flags;
-
-		public CollisionFlags collisionFlags { get { return flags; } }
-
-		public bool isGrounded { get { return (flags & CollisionFlags.Below) != 0; } }
-
 		public CollisionFlags Move(Vector3 motion)
 		{
 			if (!enabled) return CollisionFlags.None;
-			transform.position = transform.position + motion;
-			flags = motion.y <= 0f ? CollisionFlags.Below : CollisionFlags.None;
-			return flags;
+			Vector3 p = transform.position + motion;
+			if (p.y > 0f) { transform.position = p; return CollisionFlags.None; }
+			transform.position = new Vector3(p.x, 0f, p.z);
+			return CollisionFlags.Below;
 		}
 
 		internal override void LocalBox(ref Vector3 c, ref Vector3 s)
