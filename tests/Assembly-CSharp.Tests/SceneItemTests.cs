@@ -772,6 +772,7 @@ namespace GameTests
 			{
 				Player(Vector3.zero);
 				GameObject go = Parsable("node_05");
+				go.transform.position = new Vector3(1.5f, 1.5f, 0);
 				go.AddComponent<MeshFilter>().mesh.uv = new[] { new Vector2(0.25f, 0) };
 				node = Add<GameItem_node>(go, n => { n.id = "05"; n.waypointObjectArray = new[] { Obj("W0").transform, Obj("W1").transform, Obj("W2").transform, null }; });
 			});
@@ -782,15 +783,17 @@ namespace GameTests
 			EngineHost.Frames(12);
 			Assert.Equal(ENodeState.IN, node.currentState);
 			Assert.NotNull(node.GetComponent<MeshCollider>());
-			TreeItem mouse = TreeItem.createTreeItem("mouse");
-			mouse.addItem(TreeItem.createTreeItem("event")).Value.String = "Over";
-			node.receiveEvent(mouse);
+			// the hero manager screen points the mouse at the nodes through the main camera
+			Dispatch("HeroFactory.showHeroManager");
+			Vector3 at = FacadeManager.gameSceneFacade.findMainCamera().WorldToScreenPoint(node.transform.position);
+			EngineHost.SetMouse(at.x, UnityEngine.Screen.height - at.y);
+			EngineHost.Frame();
 			Assert.Equal(0.75f, node.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
-			mouse.getItem("event").Value.String = "Exit";
-			node.receiveEvent(mouse);
+			EngineHost.SetMouse(0, 0);
+			EngineHost.Frame();
 			Assert.Equal(0.25f, node.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
-			mouse.getItem("event").Value.String = "Click";
-			node.receiveEvent(mouse);
+			EngineHost.ClickAt(at.x, UnityEngine.Screen.height - at.y);
+			EngineHost.Frame();
 			Assert.Equal("05", Data("events.HeroManager.nodePressScreen.node").Value.String);
 			Assert.Equal(ENodeState.FADING_OUT, node.currentState);
 			EngineHost.Frame();
