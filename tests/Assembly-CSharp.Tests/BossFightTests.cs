@@ -283,8 +283,10 @@ namespace GameTests
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.Idle);
 			FacadeManager.Instance.publicDispatchEvent("Level3_1.reapaStage2");
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.SludgeAttack);
+			player.transform.position = boss.transform.position + new Vector3(0f, 0f, -2f);	// the cuffs are thrown from close by
 			ShootUntil(boss, () => boss.state == GameItem_ToxicReaper.State.CuffReady);
-			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.Cuffed);
+			TestGame.FramesUntil(() => boss.state != GameItem_ToxicReaper.State.CuffReady);
+			Assert.Equal(GameItem_ToxicReaper.State.Cuffed, boss.state);
 			TestGame.FramesUntil(() => Stat("completedMission03") == "1");
 			Assert.True(OutroShown);
 		}

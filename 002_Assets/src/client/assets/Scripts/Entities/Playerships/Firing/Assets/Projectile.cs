@@ -133,7 +133,9 @@ public class Projectile : MonoBehaviour
 		if (speed <= 0.0f)
 			speed = projectileSpeed;
 		
-		direction = Vector3.RotateTowards(direction, toTarget.normalized, kHomingTurnRate * Mathf.Deg2Rad * Time.deltaTime, 0.0f);
+		// near the target it turns harder, so that it never circles a target inside its turning circle
+		float turnRate = Mathf.Max(kHomingTurnRate * Mathf.Deg2Rad, 2.0f * speed / toTarget.magnitude);
+		direction = Vector3.RotateTowards(direction, toTarget.normalized, turnRate * Time.deltaTime, 0.0f);
 		body.velocity = direction * speed;
 		transform.rotation = Quaternion.LookRotation(direction);
 	}
