@@ -1,6 +1,6 @@
 public interface IProjectileTarget
 {
-	void HitByProjectile(ProjectileInfo info);
-	float HealthAfterProjectileHit(Projectile projectile);
-	float HealthAfterProjectileHits(Projectile[] projectiles);
+    void HitByProjectile(ProjectileInfo info);
+    float HealthAfterProjectileHit(Projectile projectile);
+    float HealthAfterProjectileHits(Projectile[] projectiles);
 }
