@@ -331,9 +331,13 @@ namespace GameTests
 			{
 				GameObject asteroid = At("AsteroidReference", new Vector3(0f, 0f, 12f));
 				asteroid.tag = "Parsable";
+				At("SplitFaceMark_01", new Vector3(3f, 0f, 8f)).tag = "Parsable";
 			});
 			EngineHost.Frames(5);
 			Assert.Equal(GameItem_SplitFace.State.Inactive, boss.state);
+			Dispatch("facades.gameSceneFacade.gameSceneManager.objects.BossSummoner_SplitFace", "move", "targetReference", "SplitFaceMark_01:GameItem", "moveTime", "1");
+			TestGame.FramesUntil(() => boss.state == GameItem_SplitFace.State.Inactive);
+			Assert.True(Vector3.Distance(new Vector3(3f, 0f, 8f), boss.transform.position) < 0.5f, "moved to " + boss.transform.position);
 			FacadeManager.Instance.publicDispatchEvent("Level4_1.splitFaceWalk");
 			EngineHost.Frame();
 			foreach (string cutScene in new[] { "SplitFaceStage2CutScene", "SplitFaceStage3CutScene" })

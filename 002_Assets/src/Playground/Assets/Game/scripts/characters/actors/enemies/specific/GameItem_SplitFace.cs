@@ -431,6 +431,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
                 Vector3 v = Vector3.Lerp(startPos, targetPos, t) - gameObject.transform.position;
                 updateSpecialVerticalMovement();
                 v = new Vector3(v.x, specialVerticalMovement, v.z);
+                collisionFlags = ((CharacterController) GetComponent(typeof(CharacterController))).Move(v);
             } else {
                 ChangeState(State.Inactive);
             }
