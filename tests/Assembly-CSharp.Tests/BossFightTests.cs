@@ -286,8 +286,10 @@ namespace GameTests
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.Idle);
 			FacadeManager.Instance.publicDispatchEvent("Level3_1.reapaStage2");
 			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.SludgeAttack);
+			player.transform.position = boss.transform.position + new Vector3(0f, 0f, -2f);	// the cuffs are thrown from close by
 			ShootUntil(boss, () => boss.state == GameItem_ToxicReaper.State.CuffReady);
-			TestGame.FramesUntil(() => boss.state == GameItem_ToxicReaper.State.Cuffed);
+			TestGame.FramesUntil(() => boss.state != GameItem_ToxicReaper.State.CuffReady);
+			Assert.Equal(GameItem_ToxicReaper.State.Cuffed, boss.state);
 			TestGame.FramesUntil(() => Stat("completedMission03") == "1");
 			Assert.True(OutroShown);
 		}
@@ -332,9 +334,13 @@ namespace GameTests
 			{
 				GameObject asteroid = At("AsteroidReference", new Vector3(0f, 0f, 12f));
 				asteroid.tag = "Parsable";
+				At("SplitFaceMark_01", new Vector3(3f, 0f, 8f)).tag = "Parsable";
 			});
 			EngineHost.Frames(5);
 			Assert.Equal(GameItem_SplitFace.State.Inactive, boss.state);
+			Dispatch("facades.gameSceneFacade.gameSceneManager.objects.BossSummoner_SplitFace", "move", "targetReference", "SplitFaceMark_01:GameItem", "moveTime", "1");
+			TestGame.FramesUntil(() => boss.state == GameItem_SplitFace.State.Inactive);
+			Assert.True(Vector3.Distance(new Vector3(3f, 0f, 8f), boss.transform.position) < 0.5f, "moved to " + boss.transform.position);
 			FacadeManager.Instance.publicDispatchEvent("Level4_1.splitFaceWalk");
 			EngineHost.Frame();
 			foreach (string cutScene in new[] { "SplitFaceStage2CutScene", "SplitFaceStage3CutScene" })
