@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: AnimationState (one clip's playback state: time, speed, wrap mode, layer).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class AnimationState
@@ -13,8 +11,6 @@ namespace UnityEngine
 		public float weight;
 		public int layer;
 		public WrapMode wrapMode;
-
-		private List<Transform> mixingTransforms = new List<Transform>();
 
 		internal AnimationState(AnimationClip clip, string name, WrapMode wrapMode)
 		{
@@ -37,15 +33,10 @@ namespace UnityEngine
 			set { speed = value * length; }
 		}
 
-		public void AddMixingTransform(Transform mix)
-		{
-			mixingTransforms.Add(mix);
-		}
+		// No bones are animated: mixing transforms change nothing.
+		public void AddMixingTransform(Transform mix) { }
 
-		public void RemoveMixingTransform(Transform mix)
-		{
-			mixingTransforms.Remove(mix);
-		}
+		public void RemoveMixingTransform(Transform mix) { }
 
 		internal void Stop()
 		{

@@ -19,7 +19,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction, IEngineWaitable
 	{
 		internal bool m_done;
-		public bool isDone { get { return m_done; } }
 		bool IEngineWaitable.keepWaiting { get { return !m_done; } }
 	}
 

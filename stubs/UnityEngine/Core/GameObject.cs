@@ -42,7 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetActive(bool value) { active = value; }
 
 		internal List<MonoBehaviour> Behaviours()
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: RenderTexture (size, depth and format; nothing renders into it) and RenderTextureFormat.
+// Stand-in for the Unity engine: RenderTexture (size and format; nothing renders into it) and RenderTextureFormat.
 namespace UnityEngine
 {
 	public enum RenderTextureFormat { Default = 7 }
@@ -9,10 +9,8 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 		}
 
-		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
 
 		public void DiscardContents() { }

@@ -1,9 +1,9 @@
-// Stand-in for the Unity engine: Texture, Texture2D (stores its pixels, read back through its wrap mode) and TextureWrapMode.
+// Stand-in for the Unity engine: Texture, Texture2D (stores its pixels, read back repeating, Unity's default wrap mode) and TextureWrapMode.
 using System;
 
 namespace UnityEngine
 {
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureWrapMode { Repeat = 0 }
 
 	public class Texture : Object
 	{
@@ -43,7 +43,7 @@ namespace UnityEngine
 
 		int Wrap(int v, int size)
 		{
-			return wrapMode == TextureWrapMode.Repeat ? ((v % size) + size) % size : Math.Max(0, Math.Min(size - 1, v));
+			return ((v % size) + size) % size;
 		}
 	}
 }

@@ -25,11 +25,6 @@ namespace UnityEngine
 			get { return !resetThisFrame && (held.Count > 0 || down.Count > 0 || System.Array.IndexOf(mouseDown, true) >= 0); }
 		}
 
-		public static bool anyKeyDown
-		{
-			get { return !resetThisFrame && (down.Count > 0 || System.Array.IndexOf(mouseDown, true) >= 0); }
-		}
-
 		public static bool GetButtonDown(string buttonName)
 		{
 			return buttonName == "Fire1" && (GetMouseButtonDown(0) || GetKeyDown(KeyCode.LeftControl));
@@ -44,9 +39,6 @@ namespace UnityEngine
 				default: return 0f;
 			}
 		}
-
-		// No smoothing here: the axes snap like the raw ones.
-		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
 		public static void ResetInputAxes() { resetThisFrame = true; }
 

@@ -69,12 +69,10 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? failure : null; } }
-		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 
 		public string text
 		{
