@@ -1,7 +1,7 @@
 public enum EScreenState
 {
-	OUT,
-	IN,
-	MOVING_IN,
-	MOVING_OUT
+    OUT,
+    IN,
+    MOVING_IN,
+    MOVING_OUT
 }
