@@ -70,6 +70,16 @@ namespace GameTests
 		static bool Shown(string text) { return EngineHost.Drawn.Any(d => d.text == text); }
 		static GameStatsFacade Stats { get { return FacadeManager.gameSceneFacade.gameStatsFacade; } }
 
+		const string Objects = "facades.gameSceneFacade.gameSceneManager.objects.";
+
+		// a data event of the test's scene, added to the tree as that scene's data: "Group.name" sends evt to target
+		static void Event(string path, string target, string evt, string more = "")
+		{
+			string[] ids = path.Split('.');
+			((XMLData)Data("facades.dataFacade.dataServicesFacade.XMLData")).addXMLFromString("<events><" + ids[0] + "><" + ids[1]
+				+ " target=\"" + target + "\" event=\"" + evt + "\" " + more + "/></" + ids[0] + "></events>");
+		}
+
 		static readonly string[] Clips = { "idle", "idle_look_around", "walk", "run", "walk_backwards", "strafe_left", "strafe_right",
 			"jump_vertical", "jump_horizontal", "death", "fight_idle", "melee_attack", "hit_reaction", "raise_the_roof_dance" };
 
@@ -130,6 +140,7 @@ namespace GameTests
 				sw.AddComponent<GameItem_Switch>().targetDoor = door;
 				Obj("Hit", sw.transform, typeof(GameItem_SwitchTrigger));
 			});
+			Event("Level1_1.toggleDoor", Objects + "Door_Main", "toggle");
 			GameItem_Door d = door.GetComponent<GameItem_Door>();
 			Transform door1 = door.transform.Find("door1"), door2 = door.transform.Find("door2");
 			door.SendMessage("OnTriggerEnter", Other);
@@ -227,6 +238,7 @@ namespace GameTests
 				Obj("Laser Light", lightHolder.transform, typeof(Light));
 				lightHolder.GetComponent<LaserLight>().lasers.Add(laser);
 			});
+			Event("Level1_1.laserToggle", Objects + "Laser_Main", "toggle");
 			Light laserLight = lightHolder.transform.Find("Laser Light").GetComponent<Light>();
 			Assert.Equal(new Vector3(0.1f, 0.5f, 10f), laser.GetComponent<BoxCollider>().size);
 			Assert.True(Within(1.1f, () => !laser.IsOn()));
@@ -349,6 +361,8 @@ namespace GameTests
 		public void DroppedPickupsTimeOutButPausedOnesStay()
 		{
 			Level("Level1_1", () => Player(new Vector3(0, 0, -20)));
+			Event("Level1_1.pausePickups", "facades.gameSceneFacade", "pauseAllPickups");
+			Event("Level1_1.resumePickups", "facades.gameSceneFacade", "resumeAllPickups");
 			FacadeManager.dataFacade.pickupsFacade.spawnRandomPickups(2, Vector3.zero, PickupType.SCORE);
 			Assert.Equal(2, Pickups("dropScore").Length);
 			Dispatch("Level1_1.pausePickups");
@@ -410,6 +424,8 @@ namespace GameTests
 			Assert.Single(clicked.senderList.senders);
 			Assert.Equal(new Vector3(3, 0, 0), clicked.LastSpawnedObject.transform.position);
 
+			Event("Level1_1.asteroidsStageOne", Objects + "AsteroidSpinner_Main", "stageOne");
+			Event("Level1_1.asteroidsPause", Objects + "AsteroidSpinner_Main", "pauseFiring");
 			Dispatch("Level1_1.asteroidsStageOne");
 			EngineHost.Wait(2.1f);
 			Rigidbody[] rocks = UnityEngine.Object.FindObjectsOfType(typeof(Rigidbody)).Cast<Rigidbody>().Where(r => r.name == "RockPrefab(Clone)").ToArray();
@@ -495,6 +511,12 @@ namespace GameTests
 			SceneEvent(cull, "Show");
 			Assert.True(hidden.transform.GetChild(0).GetComponent<MeshRenderer>().enabled);
 
+			Event("Level1_1.lightsOn", Objects + "SceneEventDispatcher_Lights", "Turn On");
+			Event("Level1_1.liftDown", Objects + "TwoStateObject_Lift", "deactivate");
+			Event("Level1_1.liftUp", Objects + "TwoStateObject_Lift", "activate");
+			Event("Level1_1.liftClicked", Objects + "Alarm_Main", "on");
+			Event("Level1_1.alarmOff", Objects + "Alarm_Main", "off");
+			Event("Level1_1.steamOn", Objects + "ParticleEmitter_Steam", "on");
 			Dispatch("Level1_1.lightsOn");
 			Assert.True(GameObject.Find("Lamp").GetComponent<Light>().enabled);
 
@@ -544,6 +566,7 @@ namespace GameTests
 			Assert.Same(console.GetComponent<GameItem_HFLogInConsole>(), area.GetAreaClass());
 			areaObject.SendMessage("OnTriggerEnter", player.GetComponent<CharacterController>());
 			Assert.True(area.triggerActive);
+			Event("Level1_1.logInButton", Objects + "HFLogInConsole_Main", "LogInBtn");
 			Dispatch("Level1_1.logInButton");
 			Assert.False(player.GetComponent<Targetable>().isActiveTarget);
 			EngineHost.Wait(1.2f);
@@ -760,6 +783,7 @@ namespace GameTests
 			Assert.Same(nodes[2], follower.Node.Next);
 			Assert.Contains("Log: Follow mode activated for PlayerSkeleton_03", TestGame.Log);
 
+			Event("Level1_1.teleportToStart", "facades.gameSceneFacade", "teleportPlayer", "locator=\"Locator_Start:GameItem\"");
 			Dispatch("Level1_1.teleportToStart");
 			Assert.Equal(new Vector3(5, 1, 5), player.transform.position);
 		}
@@ -777,6 +801,7 @@ namespace GameTests
 			});
 			EngineHost.Frames(12);
 			Assert.Equal(ENodeState.OUT, node.currentState);
+			Event("HeroManager.nodesIn", Objects + "node_05", "optionsToNodes");
 			Dispatch("HeroManager.nodesIn");
 			Assert.Equal(ENodeState.FADING_IN, node.currentState);
 			EngineHost.Frames(12);

@@ -468,6 +468,7 @@ namespace GameTests
 			Data("events.HeroFactory.launchMission.scene").Value.String = "Level1_1";
 			Dispatch("HeroFactory.launchMission");
 			TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
+			Xml.addXMLFromString("<events><CommonGame><pause target=\"facades.screenFacade\" event=\"changeScreen\" screen=\"PauseScreen\"/></CommonGame></events>");
 			Dispatch("CommonGame.pause");
 			Click("Exit mission");
 			TestGame.FramesUntil(() => Visible(EScreenType.MISSION_OUTRO_SCREEN));
