@@ -160,10 +160,12 @@ namespace GameTests
 			Assert.True(enemy.sqrDistanceToTarget > distance);
 		}
 
+		static FieldInfo enemyState = typeof(GameItem_Enemy).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance);
+
 		// A path of three nodes along x; the henchman walks it to its end, then the wrap mode decides where it goes next
-		// (None leaves the path, and the idle henchman takes it up again from its first node).
+		// (None leaves the path: the henchman goes Idle, which takes it up again from its first node).
 		[Theory]
-		[InlineData(AIWrapMode.None, "Start Node,PathNode_1,PathNode_2,PathNode_3,Start Node,PathNode_1,PathNode_2")]
+		[InlineData(AIWrapMode.None, "Start Node,PathNode_1,PathNode_2,PathNode_3,Idle,Start Node,PathNode_1")]
 		[InlineData(AIWrapMode.Loop, "Start Node,PathNode_1,PathNode_2,PathNode_3,Start Node,PathNode_1,PathNode_2")]
 		[InlineData(AIWrapMode.PingPong, "Start Node,PathNode_1,PathNode_2,PathNode_3,Start Node,PathNode_3,PathNode_2")]
 		public void PatrolFollowsThePathAndWrapsByItsMode(AIWrapMode wrap, string nodes)
@@ -185,7 +187,7 @@ namespace GameTests
 			System.Collections.Generic.List<string> visited = new System.Collections.Generic.List<string>();
 			TestGame.FramesUntil(() =>
 			{
-				string node = follower.Node == null ? null : follower.Node.Name;
+				string node = follower.Node == null ? null : enemyState.GetValue(enemy).ToString() == "Idle" ? "Idle" : follower.Node.Name;
 				if (node != null && (visited.Count == 0 || visited[visited.Count - 1] != node)) visited.Add(node);
 				return visited.Count >= 7;
 			});
