@@ -6,9 +6,6 @@ using Xunit;
 
 namespace GameTests
 {
-	// Runs the root update every frame, as KickStart.Update does once the game has started.
-	public class RootUpdater : MonoBehaviour { void Update() { FacadeManager.Instance.Update(); } }
-
 	public class DataTreeTests : IDisposable
 	{
 		const string Save = "HERO_FACTORY_BREAKOUT";
@@ -30,7 +27,8 @@ namespace GameTests
 		void Load(params string[] docs) { foreach (string doc in docs) xml.addXMLFromString(doc); }
 		static TreeItem At(string path) { return FacadeManager.Instance.getItem(path); }
 		static void Dispatch(string evt) { FacadeManager.Instance.publicDispatchEvent(evt); }
-		static void Run() { new GameObject("KickStart").AddComponent<RootUpdater>(); }
+		// boots the game: once started, KickStart.Update runs the root update every frame; the test's data goes into the booted tree
+		void Boot() { TestGame.Boot(); xml = (XMLData)At("facades.dataFacade.dataServicesFacade.XMLData"); }
 
 		[Fact]
 		public void XmlBuildsTreeWithFacadesAttributesSubstitutionAndOverlays()
@@ -86,9 +84,8 @@ namespace GameTests
 		[Fact]
 		public void RootUpdateRunsUpdateNodesEveryFrame()
 		{
-			Load("<facades><audio type=\"AudioFacade\" update=\"update\"><isMute value=\"true\"/></audio></facades>");
-			At("facades.audio").init();
-			Run();
+			Boot();
+			FacadeManager.audioFacade.isMute = true;
 			EngineHost.Frames(1);
 			Assert.Equal(0.95f, AudioListener.volume, 3);
 			EngineHost.Frames(25);
@@ -102,10 +99,10 @@ namespace GameTests
 
 		void LoadCutScene(string options, string onSkip)
 		{
+			Boot();
 			Load("<door><state value=\"shut\"/><go value=\"false\"/></door>", string.Format(Scenes, options, onSkip),
 				"<events><Cut><play target=\"facades.cutScenes\" event=\"play\" scene=\"intro\"/><go target=\"door.go\" event=\"setBool\" value=\"true\"/></Cut></events>");
 			At("facades.cutScenes").init();
-			Run();
 			Dispatch("Cut.play");
 		}
 
