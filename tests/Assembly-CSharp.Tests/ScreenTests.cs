@@ -191,21 +191,27 @@ namespace GameTests
 			Assert.Equal(50, Points.currentHeroPoints);
 		}
 
+		// the splash holds the game still for 2 s of real time; then it goes, and the screens that do so show the HUD and send the resume
 		[Theory]
-		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM)]
-		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE)]
-		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER)]
-		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX)]
-		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE)]
-		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type)
+		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM, true, true)]
+		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE, true, true)]
+		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER, false, false)]
+		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX, true, true)]
+		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE, true, false)]
+		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type, bool hud, bool resume)
 		{
 			Boot();
+			Listener listener = Listen("CommonGame.resumeAfterBossScreen");
 			Data("events.CommonGame.showBossScreen.boss").Value.String = boss;
 			Dispatch("CommonGame.showBossScreen");
 			Assert.True(Visible(type));
 			TestGame.FramesUntil(() => Time.timeScale == 0f);
+			System.Diagnostics.Stopwatch paused = System.Diagnostics.Stopwatch.StartNew();
+			TestGame.FramesUntil(() => Time.timeScale == 1f);
+			Assert.InRange(paused.Elapsed.TotalSeconds, 1.9, 4);
 			TestGame.FramesUntil(() => !Visible(type));
-			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(hud, Visible(EScreenType.HUD_SCREEN));
+			Assert.Equal(resume, listener.Heard("resumeAfterBossScreen"));
 		}
 
 		[Fact]
