@@ -310,13 +310,22 @@ namespace GameTests
 			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
 		}
 
+		// leaving a scene shows Loading; the next scene's arrival (the HeroFactory's scene_loaded) takes it away
 		[Fact]
-		public void LoadingScreenShowsWhenASceneIsLeft()
+		public void LoadingScreenShowsWhileTheNextSceneLoads()
 		{
 			Boot();
-			Dispatch("Global.scene_exited");
-			Assert.True(Visible(EScreenType.LOADING_SCREEN));
-			TestGame.FramesUntil(() => Drawn("Loading..."));
+			bool shownAtLoad = false;
+			Action<string> load = name => shownAtLoad = Visible(EScreenType.LOADING_SCREEN) && Drawn("Loading...");
+			EngineHost.LevelLoading += load;
+			try
+			{
+				Dispatch("CommonGame.quitToHeroFactory");
+				TestGame.FramesUntil(() => shownAtLoad);
+			}
+			finally { EngineHost.LevelLoading -= load; }
+			Assert.False(Visible(EScreenType.LOADING_SCREEN));
+			Assert.True(Visible(EScreenType.HERO_FACTORY));
 		}
 
 		[Fact]
