@@ -350,7 +350,8 @@ namespace GameTests
 				Assert.True(playing.Value.Bool);
 				Assert.Equal(30f, boss.energy);
 				TestGame.FramesUntil(() => !playing.Value.Bool);
-				Assert.Equal(GameItem_SplitFace.State.Walk, boss.state);
+				// fighting on: walking, or already attacking when its walk ran out as the cut scene ended
+				Assert.DoesNotContain(boss.state, new[] { GameItem_SplitFace.State.Inactive, GameItem_SplitFace.State.ScriptMovement, GameItem_SplitFace.State.CuffReady });
 			}
 			Shoot(boss, 30f);
 			Assert.Equal(GameItem_SplitFace.State.CuffReady, boss.state);

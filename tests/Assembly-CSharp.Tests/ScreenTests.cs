@@ -43,7 +43,7 @@ namespace GameTests
 			music.transform.parent = camera.transform;
 			music.AddComponent<AudioSource>();
 			new GameObject("CameraManager").tag = "Parsable";
-			if (level != "HeroFactory") HubTests.Skeleton("PlayerSkeleton_03", null, Vector3.zero);
+			if (level != "HeroFactory") camera.AddComponent<SpringFollowCamera>().target = HubTests.Skeleton("PlayerSkeleton_03", null, Vector3.zero).transform;
 		}
 
 		// boots with that scene and waits until the boot's transition has gone; the data's zib camera placeholder gets what its art holds
@@ -188,21 +188,27 @@ namespace GameTests
 			Assert.Equal(50, Points.currentHeroPoints);
 		}
 
+		// the splash holds the game still for 2 s of real time; then it goes, and the screens that do so show the HUD and send the resume
 		[Theory]
-		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM)]
-		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE)]
-		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER)]
-		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX)]
-		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE)]
-		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type)
+		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM, true, true)]
+		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE, true, true)]
+		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER, false, false)]
+		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX, true, true)]
+		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE, true, false)]
+		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type, bool hud, bool resume)
 		{
 			Boot();
+			Listener listener = Listen("CommonGame.resumeAfterBossScreen");
 			Data("events.CommonGame.showBossScreen.boss").Value.String = boss;
 			Dispatch("CommonGame.showBossScreen");
 			Assert.True(Visible(type));
 			TestGame.FramesUntil(() => Time.timeScale == 0f);
+			System.Diagnostics.Stopwatch paused = System.Diagnostics.Stopwatch.StartNew();
+			TestGame.FramesUntil(() => Time.timeScale == 1f);
+			Assert.InRange(paused.Elapsed.TotalSeconds, 1.9, 4);
 			TestGame.FramesUntil(() => !Visible(type));
-			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(hud, Visible(EScreenType.HUD_SCREEN));
+			Assert.Equal(resume, listener.Heard("resumeAfterBossScreen"));
 		}
 
 		[Fact]
@@ -309,13 +315,22 @@ namespace GameTests
 			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
 		}
 
+		// leaving a scene shows Loading; the next scene's arrival (the HeroFactory's scene_loaded) takes it away
 		[Fact]
-		public void LoadingScreenShowsWhenASceneIsLeft()
+		public void LoadingScreenShowsWhileTheNextSceneLoads()
 		{
 			Boot();
-			Dispatch("Global.scene_exited");
-			Assert.True(Visible(EScreenType.LOADING_SCREEN));
-			TestGame.FramesUntil(() => Drawn("Loading..."));
+			bool shownAtLoad = false;
+			Action<string> load = name => shownAtLoad = Visible(EScreenType.LOADING_SCREEN) && Drawn("Loading...");
+			EngineHost.LevelLoading += load;
+			try
+			{
+				Dispatch("CommonGame.quitToHeroFactory");
+				TestGame.FramesUntil(() => shownAtLoad);
+			}
+			finally { EngineHost.LevelLoading -= load; }
+			Assert.False(Visible(EScreenType.LOADING_SCREEN));
+			Assert.True(Visible(EScreenType.HERO_FACTORY));
 		}
 
 		[Fact]
@@ -502,7 +517,8 @@ namespace GameTests
 				TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1");
 			});
 			Assert.Equal("music_level01", GameObject.Find("Main Camera/Primary Music Source").audio.clip.name);
-			Dispatch("CommonGame.pause");
+			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
+			Key(KeyCode.Escape);	// the mission HUD's pause
 			Click("Exit mission");
 			TestGame.FramesUntil(() => Visible(EScreenType.MISSION_OUTRO_SCREEN));
 			Assert.False(Visible(EScreenType.PAUSE_SCREEN));
