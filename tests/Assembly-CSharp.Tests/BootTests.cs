@@ -22,31 +22,23 @@ namespace GameTests
 		[Fact]
 		public void SignedInUserIsKeptFromTheStateService()
 		{
-			int port = TestGame.FreePort();
-			StateServiceServer service = new StateServiceServer(port, "Player1");
-			service.Start();
-			try
+			TestGame.WithStateService("Player1", (service, port) =>
 			{
 				TestGame.Boot(port);
 				Assert.True(FacadeManager.webServiceFacade.IsSignedIn);
 				Assert.Equal("Player1", AStateServiceRequest.Username);
-			}
-			finally { service.Stop(); }
+			});
 		}
 
 		[Fact]
 		public void SignedOutServiceStillCompletesTheBoot()
 		{
-			int port = TestGame.FreePort();
-			StateServiceServer service = new StateServiceServer(port, "");
-			service.Start();
-			try
+			TestGame.WithStateService("", (service, port) =>
 			{
 				TestGame.Boot(port);
 				Assert.False(FacadeManager.webServiceFacade.IsSignedIn);
 				Assert.Single(TestGame.Log, line => line == "Log: XML loading complete.");
-			}
-			finally { service.Stop(); }
+			});
 		}
 
 		[Fact]

@@ -20,19 +20,14 @@ namespace GameTests
 		// an event as the data declares one, dispatched through the tree
 		static void Dispatch(string attributes)
 		{
-			string name = "e" + (++eventCount);
-			((XMLData)FacadeManager.dataFacade.getItem("dataServicesFacade.XMLData")).addXMLFromString(
-				"<events><HeroFactoryDataTests><" + name + " " + attributes + "/></HeroFactoryDataTests></events>");
-			FacadeManager.Instance.publicDispatchEvent("HeroFactoryDataTests." + name);
+			string path = "HeroFactoryDataTests.e" + (++eventCount);
+			TestGame.AddEvent(path, attributes);
+			FacadeManager.Instance.publicDispatchEvent(path);
 		}
 
 		static void WithService(Action<StateServiceServer, int> test)
 		{
-			int port = TestGame.FreePort();
-			StateServiceServer service = new StateServiceServer(port, "Player1");
-			service.Start();
-			try { TestGame.Boot(port); test(service, port); }
-			finally { service.Stop(); }
+			TestGame.WithStateService("Player1", (service, port) => { TestGame.Boot(port); test(service, port); });
 		}
 
 		static string LastSave(int port)

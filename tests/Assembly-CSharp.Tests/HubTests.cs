@@ -263,11 +263,7 @@ namespace GameTests
 		[Fact]
 		public void RedeemConsoleSkipsItsBarInTheTutorialElseItsButtonOpensCodeEntryAndItsColliderToggles()
 		{
-			int port = TestGame.FreePort();
-			StateServiceServer service = new StateServiceServer(port, "Player1");
-			service.Start();
-			try { Boot(tutorial: true, statePort: port); TestGame.FramesUntil(() => FacadeManager.webServiceFacade.IsSignedIn); }
-			finally { service.Stop(); }
+			TestGame.WithStateService("Player1", (service, port) => { Boot(tutorial: true, statePort: port); TestGame.FramesUntil(() => FacadeManager.webServiceFacade.IsSignedIn); });
 			GameItem_HeroFactoryArea area = Area(controller.redeemCodeScreenArea);
 			Enter(area, player);
 			Assert.False(Visible(EScreenType.ENTER_CODE_ENTRY_BAR));

@@ -75,9 +75,7 @@ namespace GameTests
 		// a data event of the test's scene, added to the tree as that scene's data: "Group.name" sends evt to target
 		static void Event(string path, string target, string evt, string more = "")
 		{
-			string[] ids = path.Split('.');
-			((XMLData)Data("facades.dataFacade.dataServicesFacade.XMLData")).addXMLFromString("<events><" + ids[0] + "><" + ids[1]
-				+ " target=\"" + target + "\" event=\"" + evt + "\" " + more + "/></" + ids[0] + "></events>");
+			TestGame.AddEvent(path, "target=\"" + target + "\" event=\"" + evt + "\" " + more);
 		}
 
 		static readonly string[] Clips = { "idle", "idle_look_around", "walk", "run", "walk_backwards", "strafe_left", "strafe_right",

@@ -72,8 +72,7 @@ namespace GameTests
 			Xml.addXMLFromString("<probe><listener type=\"" + typeof(Listener).AssemblyQualifiedName + "\"/></probe>");
 			foreach (string path in eventPaths)
 			{
-				string[] ids = path.Split('.');
-				Xml.addXMLFromString("<events><" + ids[0] + "><" + ids[1] + " target=\"probe.listener\"/></" + ids[0] + "></events>");
+				TestGame.AddEvent(path, "target=\"probe.listener\"");
 				Data("events." + path + ".target").Value.String = "probe.listener";
 			}
 			return (Listener)Data("probe.listener");
@@ -88,11 +87,7 @@ namespace GameTests
 		// boots signed in (the state service standing by and keeping the saves), runs the body, stops the service
 		static void SignedIn(Action<StateServiceServer> body)
 		{
-			int port = TestGame.FreePort();
-			StateServiceServer service = new StateServiceServer(port, "Player1");
-			service.Start();
-			try { Boot(port); body(service); }
-			finally { service.Stop(); }
+			TestGame.WithStateService("Player1", (service, port) => { Boot(port); body(service); });
 		}
 
 		static PlayerDataFacade Player { get { return FacadeManager.dataFacade.persistantDataFacade.playerDataFacade; } }
@@ -337,7 +332,7 @@ namespace GameTests
 		public void IntroStartGoesToTheHeroFactory()
 		{
 			Boot();
-			Xml.addXMLFromString("<events><IntroScreen><show target=\"facades.screenFacade\" event=\"changeScreen\" screen=\"IntroScreen\"/></IntroScreen></events>");
+			TestGame.AddEvent("IntroScreen.show", "target=\"facades.screenFacade\" event=\"changeScreen\" screen=\"IntroScreen\"");
 			Dispatch("IntroScreen.show");
 			List<string> loaded = new List<string>();
 			Action<string> load = loaded.Add;

@@ -48,6 +48,24 @@ namespace GameTests
 			}
 		}
 
+		// runs the body while the state service stands by on a free port for the user name ("": signed out), then stops it
+		public static void WithStateService(string userName, Action<StateServiceServer, int> body)
+		{
+			int port = FreePort();
+			StateServiceServer service = new StateServiceServer(port, userName);
+			service.Start();
+			try { body(service, port); }
+			finally { service.Stop(); }
+		}
+
+		// adds an event to the booted game's data as a scene's data would hold it: path "Group.name", its XML attributes
+		public static void AddEvent(string path, string attributes)
+		{
+			string[] ids = path.Split('.');
+			((XMLData)FacadeManager.dataFacade.getItem("dataServicesFacade.XMLData")).addXMLFromString(
+				"<events><" + ids[0] + "><" + ids[1] + " " + attributes + "/></" + ids[0] + "></events>");
+		}
+
 		public static int FreePort()
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
