@@ -24,7 +24,8 @@ public static class PlayerBoot
 		return kickStart;
 	}
 
-	// one blank asset (a prefab for a GameObject) for each lookUp entry of the data, of the engine type its "asset" attribute names; a skin holds the custom styles its "customStyles" attribute names
+	// one blank asset (a prefab for a GameObject) for each lookUp entry of the data, of the engine type its "asset" attribute names; a skin holds the custom styles its "customStyles" attribute names,
+	// a prefab the components its "components" attribute names ("Camera" on itself, "zib/Animation" on its child zib)
 	static Object[] Placeholders(string[] files)
 	{
 		List<Object> assets = new List<Object>();
@@ -42,6 +43,13 @@ public static class PlayerBoot
 				asset.name = entry.Name;
 				if (asset is GUISkin && entry.HasAttribute("customStyles"))
 					((GUISkin)asset).customStyles = entry.GetAttribute("customStyles").Split(',').Select(n => new GUIStyle { name = n }).ToArray();
+				if (asset is GameObject && entry.HasAttribute("components"))
+					foreach (string[] part in entry.GetAttribute("components").Split(',').Select(c => c.Split('/')))
+					{
+						GameObject holder = (GameObject)asset;
+						if (part.Length == 2) { holder = new GameObject(part[0]); holder.transform.parent = ((GameObject)asset).transform; }
+						holder.AddComponent(part[part.Length - 1]);
+					}
 				assets.Add(asset);
 			}
 		}

@@ -40,7 +40,8 @@ static class Program
 				case "frames": Run(int.Parse(argument)); break;
 				case "wait": Run((int)Math.Ceiling(float.Parse(argument, CultureInfo.InvariantCulture) / EngineHost.FrameTime)); break;
 				case "key":
-					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), argument, true);
+					KeyCode key;
+					if (!Enum.TryParse(argument, true, out key)) { Console.WriteLine("no key '" + argument + "'"); break; }
 					EngineHost.PressKey(key);
 					Run(1);
 					EngineHost.ReleaseKey(key);

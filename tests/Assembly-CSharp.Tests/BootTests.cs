@@ -14,8 +14,8 @@ namespace GameTests
 			Assert.Contains("Log: XML loading complete.", TestGame.Log);
 			Assert.Contains("Log: KickStart: starting game", TestGame.Log);
 			Assert.True(TestGame.Screen<ScreenSuperclass>(EScreenType.HERO_FACTORY).isVisible);
-			EngineHost.Frame();
-			Assert.Contains(EngineHost.Drawn, r => r.kind == "button" && r.style == "hudPauseBtn");
+			TestGame.FramesUntil(() => EngineHost.Drawn.Any(r => r.text == "HERO FACTORY"));	// drawn with its localised texts
+			Assert.Contains(EngineHost.Drawn, r => r.kind == "button" && r.style == "hudPauseBtn" && r.text == "Pause");
 			Assert.DoesNotContain(TestGame.Log, line => line.StartsWith("Exception"));
 		}
 

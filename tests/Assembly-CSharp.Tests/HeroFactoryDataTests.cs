@@ -298,8 +298,9 @@ namespace GameTests
 
 			game.removeHealth(5);
 			Assert.Equal(15, game.Health);
-			game.endLevel();
-			Assert.Equal(0, game.Kills);
+			Application.LoadLevel("HeroFactory");
+			EngineHost.Frames(2);
+			Assert.Equal(20, game.Health);
 			Assert.Equal(0, game.Score);
 		}
 

@@ -280,8 +280,9 @@ namespace GameTests
 			TestGame.FramesUntil(() => Visible(EScreenType.ENTER_CODE_SCREEN));
 			Assert.False(Controllable(player));
 			Assert.True(area.mainLight.intensity > 0f);
-			EngineHost.Frames(5);
-			Assert.Equal("0", FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.missionStats.getStatValue(0, "codesEntered"));
+			EngineHost.Wait(1f);
+			Assert.DoesNotContain("Log: Analytics: Code submitted", TestGame.Log);	// a submit logs this at once, then keeps the refused code
+			Assert.Equal("", PlayerPrefs.GetString(EnterCodeScreen.LAST_CODE));	// as the boot's empty prefs had it
 			Assert.True(Visible(EScreenType.ENTER_CODE_SCREEN));
 
 			Collider console = Find(controller.redeemCodeScreenArea, "Area/HFRedeemConsole_Main").GetComponent<Collider>();

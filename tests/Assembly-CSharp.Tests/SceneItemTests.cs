@@ -448,6 +448,7 @@ namespace GameTests
 			{
 				PrefabReference can = Reference("Can", Prefab("CanPrefab"), false);
 				spawner = Spawner("CanSpawner", can.gameObject, sp => { sp.autoSpawn = false; sp.flingTarget = Obj("Tray").transform; });
+				spawner.transform.position = new Vector3(0f, 1.5f, 0f);
 				smoke = Obj("Smoke", null, typeof(ParticleEmitter));
 				machine = Obj("CanMachine");
 				Add<GameItem_CanMachine>(machine, m => { m.receiver = spawner.gameObject; m.smokePlume = smoke; });
@@ -470,9 +471,11 @@ namespace GameTests
 			Assert.Empty(Pickups("smallScore"));
 			machine.SendMessage("OnMouseUp");
 			GameObject payout = Pickups("smallScore").Single();
-			Vector3 at = payout.transform.position;
+			Assert.Equal(1.5f, payout.transform.position.y);
 			EngineHost.Wait(2f);
-			Assert.True(payout.transform.position.y < at.y - 1f);	// flung out, it falls
+			Assert.Equal(0f, payout.transform.position.y);	// flung out, it falls to the floor and stays there to be picked up
+			EngineHost.Wait(1f);
+			Assert.Equal(0f, payout.transform.position.y);
 		}
 
 		[Fact]

@@ -46,15 +46,10 @@ namespace GameTests
 			if (level != "HeroFactory") camera.AddComponent<SpringFollowCamera>().target = HubTests.Skeleton("PlayerSkeleton_03", null, Vector3.zero).transform;
 		}
 
-		// boots with that scene and waits until the boot's transition has gone; the data's zib camera placeholder gets what its art holds
+		// boots with that scene and waits until the boot's transition has gone
 		static void Boot(int statePort = 0)
 		{
 			WithScenes(() => TestGame.Boot(statePort));
-			GameObject zibCam = Data("prototypes.additionalAssets.ZibCam").Value.GameObject;
-			zibCam.AddComponent<Camera>();
-			GameObject zib = new GameObject("zib");
-			zib.transform.parent = zibCam.transform;
-			zib.AddComponent<Animation>();
 			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
 		}
 
@@ -92,14 +87,6 @@ namespace GameTests
 
 		static PlayerDataFacade Player { get { return FacadeManager.dataFacade.persistantDataFacade.playerDataFacade; } }
 		static HeroPointsFacade Points { get { return FacadeManager.dataFacade.heroPointsFacade; } }
-
-		[Fact]
-		public void FirstScreenIsDrawnWithItsLocalisedTexts()
-		{
-			Boot();
-			TestGame.FramesUntil(() => Drawn("HERO FACTORY"));
-			Assert.Contains(EngineHost.Drawn, r => r.kind == "button" && r.text == "Pause");
-		}
 
 		[Fact]
 		public void EscapeOpensPauseAndResumeClosesIt()
@@ -204,16 +191,8 @@ namespace GameTests
 			TestGame.FramesUntil(() => !Visible(type));
 			Assert.Equal(hud, Visible(EScreenType.HUD_SCREEN));
 			Assert.Equal(resume, listener.Heard("resumeAfterBossScreen"));
-		}
-
-		[Fact]
-		public void HudPauseButtonOpensThePauseScreen()
-		{
-			Boot();
-			Data("events.CommonGame.showBossScreen.boss").Value.String = "Jawblade";
-			Dispatch("CommonGame.showBossScreen");
-			TestGame.FramesUntil(() => Visible(EScreenType.HUD_SCREEN));
-			Click("Pause");
+			if (!hud) return;
+			Click("Pause");	// the HUD's pause button
 			Assert.True(Visible(EScreenType.PAUSE_SCREEN));
 		}
 
@@ -259,10 +238,12 @@ namespace GameTests
 		public void ResearchNotificationShowsTheItem()
 		{
 			Boot();
+			FacadeManager.dataFacade.heroItemFacade["gun01"].state.levelUp(0);	// the first hero's gun, researched once
 			Data("events.RD.notifyResearchComplete.heroItemId").Value.String = "gun01";
 			Dispatch("RD.notifyResearchComplete");
 			Assert.True(Visible(EScreenType.NOTIFICATION_POP_UP));
-			TestGame.FramesUntil(() => EngineHost.Drawn.Any(r => r.style == "whiteLbl" && r.text.StartsWith("Level")));
+			TestGame.FramesUntil(() => Drawn("Gun01"));	// its name, from its id where the localisation has none
+			Assert.Contains(EngineHost.Drawn, r => r.style == "whiteLbl" && r.text == "Level 2");
 		}
 
 		[Fact]
@@ -306,7 +287,7 @@ namespace GameTests
 			Dispatch("Global.startTransition");
 			Assert.True(Visible(EScreenType.TRANSITION_SCREEN));
 			TestGame.FramesUntil(() => scenes.Heard("sceneTransitionMidway"));
-			TestGame.Screen<ScreenSuperclass>(EScreenType.TRANSITION_SCREEN).hideScreen();
+			Dispatch("Global.scene_exited");	// the scene manager's next step, which hides every screen
 			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
 		}
 

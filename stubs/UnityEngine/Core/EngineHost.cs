@@ -72,7 +72,7 @@ namespace UnityEngine
 						if (b.m_enabled && b.m_awoken && !b.m_destroyed && go.active) yield return b;
 		}
 
-		// Back to an empty world: every object gone at once (no messages), time at 0, no pending loads, input and GUI cleared.
+		// Back to an empty world: every object gone at once (no messages), time at 0, no pending loads, input and GUI cleared, PlayerPrefs read afresh from their file.
 		public static void Reset()
 		{
 			foreach (GameObject go in GameObject.all.ToArray()) go.EngineDestroy(false);
@@ -92,6 +92,7 @@ namespace UnityEngine
 			Application.levels.RemoveRange(1, Application.levels.Count - 1);
 			GUI.EngineReset();
 			Input.EngineReset();
+			PlayerPrefs.EngineReset();
 		}
 	}
 }

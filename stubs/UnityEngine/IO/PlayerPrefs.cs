@@ -23,6 +23,9 @@ namespace UnityEngine
 			File.WriteAllText(loadedFrom, sb.ToString());
 		}
 
+		// the host's reset: the next read starts from the file
+		internal static void EngineReset() { prefs = null; }
+
 		static Dictionary<string, string> Prefs
 		{
 			get
