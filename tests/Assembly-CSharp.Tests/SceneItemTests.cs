@@ -598,13 +598,6 @@ namespace GameTests
 			return Add<ActionAreaReference>(go, r => { r.prefab = prefab; r.actionType = type; r.itemLevelNeeded = level; r.shootTarget = target; });
 		}
 
-		// a zib camera where the help pop-up looks for one already made, under the camera manager's attachment point
-		static void ZibCam()
-		{
-			GameObject zibCam = Obj("ZibCam_PREFAB", ((GameItem_CameraManager)Item("CameraManager").Value.GameItem).AttachmentPoint, typeof(Camera));
-			Obj("zib", zibCam.transform, typeof(Animation));
-		}
-
 		[Fact]
 		public void ActionAreasLockByHeroItemLevelExplainAndSendJumps()
 		{
@@ -616,7 +609,6 @@ namespace GameTests
 				jump = ActionArea("Ramp", EActionType.JUMP, 2, new Vector3(0, 0, 2));
 				climb = ActionArea("Ladder", EActionType.CLIMB, 1, new Vector3(50, 0, 0));
 			});
-			ZibCam();
 			GameItem_PlayerSkeleton skeleton = player.GetComponent<GameItem_PlayerSkeleton>();
 			GameItem_ActionArea area = jump.LastInstance.GetComponent<GameItem_ActionArea>();
 			TreeItem message = Data("events.HeroFactory.lockedJumpMessage");
@@ -661,7 +653,6 @@ namespace GameTests
 				shoot = ActionArea("Valve", EActionType.SHOOT, 2, new Vector3(0, 0, 2), shotTarget.transform);
 				melee = ActionArea("Wall", EActionType.MELEE, 2, new Vector3(50, 0, 0), smashTarget.transform);
 			});
-			ZibCam();
 			GameItem_PlayerSkeleton skeleton = player.GetComponent<GameItem_PlayerSkeleton>();
 			EngineHost.Frames(3);
 			Assert.False(shotTarget.isActiveTarget);
@@ -703,7 +694,6 @@ namespace GameTests
 				GameItem_HelpPopUpTutorialCondition help = condition.AddComponent<GameItem_HelpPopUpTutorialCondition>();
 				help.zibHelpTextId = "Tutorial_JumpHelp"; help.eventIds = new[] { "Level1_1.enableGooTanks" };
 			});
-			ZibCam();
 			Assert.False(tank.GetComponent<Targetable>().isActiveTarget);
 			Assert.False(melee.GetComponent<Targetable>().isActiveTarget);
 			Assert.Equal(2, Pickups("legoPiece1").Length);
