@@ -10,7 +10,10 @@ namespace GameTests
 		[Fact]
 		public void KickStartBootsToTheHeroFactoryScreen()
 		{
-			TestGame.Boot();
+			TestGame.Boot(newPlayer: true);
+			PlayerDataFacade player = FacadeManager.dataFacade.persistantDataFacade.playerDataFacade;
+			Assert.True(player.IsPlayerDoingTutorial);	// a new player, in the tutorial
+			Assert.False(player.HasCompletedTutorials);
 			Assert.Contains("Log: XML loading complete.", TestGame.Log);
 			Assert.Contains("Log: KickStart: starting game", TestGame.Log);
 			Assert.True(TestGame.Screen<ScreenSuperclass>(EScreenType.HERO_FACTORY).isVisible);

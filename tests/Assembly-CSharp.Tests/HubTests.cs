@@ -112,14 +112,13 @@ namespace GameTests
 			Area(controller.redeemCodeScreenArea).snapPlayerOnTrigger = false;
 		}
 
-		// boots the game, which loads the HeroFactory level built here; the frames after it run the scene's Start
+		// boots the game (as a new player in the tutorial, else as a returning player), which loads the HeroFactory level built here; the frames after it run the scene's Start
 		static void Boot(bool tutorial = false, int statePort = 0)
 		{
 			Action<string> build = level => { if (level == "HeroFactory") BuildHub(); };
 			EngineHost.LevelLoading += build;
-			try { TestGame.Boot(statePort); }
+			try { TestGame.Boot(statePort, newPlayer: tutorial); }
 			finally { EngineHost.LevelLoading -= build; }
-			FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.IsPlayerDoingTutorial = tutorial;
 			EngineHost.Frames(2);
 		}
 

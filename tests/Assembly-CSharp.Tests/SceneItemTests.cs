@@ -12,10 +12,10 @@ namespace GameTests
 	{
 		static readonly Collider Other = new GameObject("Visitor").AddComponent<BoxCollider>();
 
-		// boots, then loads the level whose objects build() makes; the frame after the load has run Start
-		static void Level(string level, Action build)
+		// boots (as a returning player unless new), then loads the level whose objects build() makes; the frame after the load has run Start
+		static void Level(string level, Action build, bool newPlayer = false)
 		{
-			TestGame.Boot();
+			TestGame.Boot(newPlayer: newPlayer);
 			Action<string> handler = name => { if (name == level) build(); };
 			EngineHost.LevelLoading += handler;
 			try { Application.LoadLevel(level); EngineHost.Frames(2); }
@@ -683,7 +683,6 @@ namespace GameTests
 			GameObject player = null, tutorial = null, tank = null, melee = null, condition = null;
 			Level("Level1_1", () =>
 			{
-				FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.IsPlayerDoingTutorial = true;
 				player = Player(new Vector3(0, 0, -20));
 				tutorial = Parsable("TutorialControls_Main");
 				Obj("Step", Obj("Path Pickups", tutorial.transform).transform);
@@ -693,7 +692,9 @@ namespace GameTests
 				condition = Parsable("HelpPopUpTutorialCondition_Tanks");
 				GameItem_HelpPopUpTutorialCondition help = condition.AddComponent<GameItem_HelpPopUpTutorialCondition>();
 				help.zibHelpTextId = "Tutorial_JumpHelp"; help.eventIds = new[] { "Level1_1.enableGooTanks" };
-			});
+			}, newPlayer: true);
+			Assert.True(Within(3f, () => Shown("This is villain storage. Collect the pieces and find the wall.")));	// a new player's entry
+			Dismiss();
 			Assert.False(tank.GetComponent<Targetable>().isActiveTarget);
 			Assert.False(melee.GetComponent<Targetable>().isActiveTarget);
 			Assert.Equal(2, Pickups("legoPiece1").Length);
@@ -718,6 +719,17 @@ namespace GameTests
 			Dismiss();
 			UnityEngine.Object.Destroy(tank);
 			Assert.True(Within(3f, () => Shown("Goo tanks destroyed!")));
+			Dismiss();
+			Assert.True(Within(3f, () => !FacadeManager.screenFacade.isHelpDialogShowing()));
+
+			// the help that has the player try the wall gives the player control back once it is dismissed
+			player.GetComponent<ThirdPersonController>().DisableController();
+			Data("events.CommonGame.helpPopUp.helpId").Value.String = "HF_intro_tryBlastingWallNow";
+			Dispatch("CommonGame.helpPopUp");
+			Assert.True(Within(3f, () => FacadeManager.screenFacade.isHelpDialogShowing()));
+			Dismiss();
+			EngineHost.Frames(2);
+			Assert.True(player.GetComponent<Targetable>().isActiveTarget);
 		}
 
 		[Fact]
@@ -782,41 +794,55 @@ namespace GameTests
 			Assert.Equal(new Vector3(5, 1, 5), player.transform.position);
 		}
 
-		[Fact]
-		public void HeroManagerNodeFadesInAnswersTheMouseAndClickSendsItsId()
+		// the hub's nodes, one for each connector the hero items use; opening the hero manager brings them in (in the
+		// tutorial only the gun's answers, the others come in disabled), they answer the mouse, and a click takes them all out
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void HeroManagerNodesComeInWhenItOpensAnswerTheMouseAndAllGoOutOnAClick(bool newPlayer)
 		{
-			GameItem_node node = null;
+			string[] ids = { "01", "03", "05", "09", "13" };
+			GameItem_node[] nodes = new GameItem_node[ids.Length];
 			Level("HeroFactory", () =>
 			{
 				Player(Vector3.zero);
-				GameObject go = Parsable("node_05");
-				go.transform.position = new Vector3(1.5f, 1.5f, 0);
-				go.AddComponent<MeshFilter>().mesh.uv = new[] { new Vector2(0.25f, 0) };
-				node = Add<GameItem_node>(go, n => { n.id = "05"; n.waypointObjectArray = new[] { Obj("W0").transform, Obj("W1").transform, Obj("W2").transform, null }; });
-			});
+				for (int i = 0; i < ids.Length; i++)
+				{
+					GameObject go = Parsable("node_" + ids[i]);
+					go.transform.position = new Vector3(1.5f * i - 4.5f, 1.5f, 0);
+					go.AddComponent<MeshFilter>().mesh.uv = new[] { new Vector2(0.25f, 0) };
+					nodes[i] = Add<GameItem_node>(go, n => { n.id = ids[i]; n.waypointObjectArray = new[] { Obj("W0").transform, Obj("W1").transform, Obj("W2").transform, null }; });
+				}
+			}, newPlayer);
 			EngineHost.Frames(12);
-			Assert.Equal(ENodeState.OUT, node.currentState);
-			Event("HeroManager.nodesIn", Objects + "node_05", "optionsToNodes");
-			Dispatch("HeroManager.nodesIn");
-			Assert.Equal(ENodeState.FADING_IN, node.currentState);
-			EngineHost.Frames(12);
-			Assert.Equal(ENodeState.IN, node.currentState);
-			Assert.NotNull(node.GetComponent<MeshCollider>());
-			// the hero manager screen points the mouse at the nodes through the main camera
+			Assert.All(nodes, n => Assert.Equal(ENodeState.OUT, n.currentState));
 			Dispatch("HeroFactory.showHeroManager");
-			Vector3 at = FacadeManager.gameSceneFacade.findMainCamera().WorldToScreenPoint(node.transform.position);
-			EngineHost.SetMouse(at.x, UnityEngine.Screen.height - at.y);
+			EngineHost.Frames(12);
+			foreach (GameItem_node n in nodes)
+			{
+				bool answers = !newPlayer || n.id == "09";
+				Assert.Equal(answers ? ENodeState.IN : ENodeState.FADING_IN, n.currentState);
+				Assert.Equal(answers, n.GetComponent<MeshCollider>() != null);
+			}
+			// the hero manager screen points the mouse at the nodes through the main camera
+			Camera camera = FacadeManager.gameSceneFacade.findMainCamera();
+			Func<GameItem_node, Vector2> on = n => { Vector3 at = camera.WorldToScreenPoint(n.transform.position); return new Vector2(at.x, UnityEngine.Screen.height - at.y); };
+			GameItem_node gun = nodes[3], sword = nodes[2];
+			EngineHost.SetMouse(on(sword).x, on(sword).y);
 			EngineHost.Frame();
-			Assert.Equal(0.75f, node.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
+			Assert.Equal(newPlayer ? 0.25f : 0.75f, sword.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
+			EngineHost.SetMouse(on(gun).x, on(gun).y);
+			EngineHost.Frame();
+			Assert.Equal(0.75f, gun.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
 			EngineHost.SetMouse(0, 0);
 			EngineHost.Frame();
-			Assert.Equal(0.25f, node.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
-			EngineHost.ClickAt(at.x, UnityEngine.Screen.height - at.y);
+			Assert.Equal(0.25f, gun.GetComponent<MeshFilter>().mesh.uv[0].x, 3);
+			EngineHost.ClickAt(on(gun).x, on(gun).y);
 			EngineHost.Frame();
-			Assert.Equal("05", Data("events.HeroManager.nodePressScreen.node").Value.String);
-			Assert.Equal(ENodeState.FADING_OUT, node.currentState);
-			EngineHost.Frame();
-			Assert.Null(node.GetComponent<MeshCollider>());
+			Assert.Equal("09", Data("events.HeroManager.nodePressScreen.node").Value.String);
+			EngineHost.Frames(12);
+			Assert.All(nodes, n => Assert.Equal(ENodeState.OUT, n.currentState));
+			Assert.All(nodes, n => Assert.Null(n.GetComponent<MeshCollider>()));
 		}
 
 		[Fact]

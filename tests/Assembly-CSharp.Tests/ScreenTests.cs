@@ -46,10 +46,10 @@ namespace GameTests
 			if (level != "HeroFactory") camera.AddComponent<SpringFollowCamera>().target = HubTests.Skeleton("PlayerSkeleton_03", null, Vector3.zero).transform;
 		}
 
-		// boots with that scene and waits until the boot's transition has gone
-		static void Boot(int statePort = 0)
+		// boots with that scene (as a returning player unless new) and waits until the boot's transition has gone
+		static void Boot(int statePort = 0, bool newPlayer = false)
 		{
-			WithScenes(() => TestGame.Boot(statePort));
+			WithScenes(() => TestGame.Boot(statePort, newPlayer));
 			TestGame.FramesUntil(() => !Visible(EScreenType.TRANSITION_SCREEN));
 		}
 
@@ -158,14 +158,15 @@ namespace GameTests
 		[Fact]
 		public void TutorialCodeGivesItsPointsOnce()
 		{
-			Boot();
-			Player.IsPlayerDoingTutorial = true;
+			Boot(newPlayer: true);
 			for (int i = 0; i < 2; i++)
 			{
 				Dispatch("HeroFactory.showCodeEntryScreen");
 				EngineHost.Wait(5f);
 				Key(KeyCode.Return);
 				TestGame.FramesUntil(() => Visible(i == 0 ? EScreenType.HERO_POINT_CONFIRMATION_SCREEN : EScreenType.HERO_POINT_ERROR_SCREEN));
+				Click("OK");
+				Help("Spend your hero points in research and development.");	// what the tutorial does with them
 			}
 			Assert.Equal(50, Points.currentHeroPoints);
 		}
@@ -220,18 +221,41 @@ namespace GameTests
 			Assert.True(carousel.Heard("prevHeroSelect"));
 		}
 
+		// a new player's research: its prompt and explanations, a research of the gun that spends hero points and completes,
+		// then back to the tutorial level, before its wall
 		[Fact]
-		public void ResearchStartSpendsHeroPoints()
+		public void ResearchTutorialUpgradesTheGunAndGoesBackToTheWall()
 		{
-			Boot();
+			Boot(newPlayer: true);
 			ResearchAndDevelopmentFacade rnd = (ResearchAndDevelopmentFacade)Data("facades.dataFacade.researchAndDevelopmentFacade");
 			Points.addHeroPoints(100);
 			Dispatch("HeroFactory.showRnD");
+			Help("Click on your gun to upgrade it.");
 			Data("events.RD.showPopUp.heroItemId").Value.String = "gun01";
 			Dispatch("RD.showPopUp");
+			Help("Research upgrades an item for hero points.");
 			Click("Research");
 			Assert.True(rnd.slotIsResearching(0));
 			Assert.True(Points.currentHeroPoints < 100);
+			Help("Research takes time. Buy now finishes it at once.");
+			rnd.completeCurrentResearch(0);
+			TestGame.FramesUntil(() => Drawn("Your gun is upgraded. Back to the wall!"));
+			Assert.True(Player.getItem("hasUpgradedTutorialGun").Value.Bool);
+			Action<string> wall = level =>	// the tutorial level holds its controls
+			{
+				if (level != "Level1_1") return;
+				GameObject controls = new GameObject("TutorialControls_Main") { tag = "Parsable" };
+				new GameObject("Path Pickups").transform.parent = controls.transform;
+				controls.AddComponent<GameItem_TutorialControls>();
+			};
+			EngineHost.LevelLoading += wall;
+			try
+			{
+				WithScenes(() => { Click("OK"); TestGame.FramesUntil(() => Application.loadedLevelName == "Level1_1"); });
+				EngineHost.Frames(2);
+			}
+			finally { EngineHost.LevelLoading -= wall; }
+			Assert.Equal("Before Wall", FacadeManager.gameSceneFacade.gameStatsFacade.Checkpoint);
 		}
 
 		[Fact]
@@ -389,6 +413,59 @@ namespace GameTests
 			EngineHost.ClickAt(at.x + at.width / 2f, at.y + at.height / 2f);
 			EngineHost.Frames(2);
 			Assert.Equal(new Color(1f, 0f, 0f, 1f), hm.avatarData.Palette.getColor(6));
+		}
+
+		// a new player's hero manager leads, help by help, through an item, its colour and its rotation to the tutorial's end
+		[Fact]
+		public void HeroManagerTutorialLeadsThroughAnItemItsColourAndRotationToItsEnd()
+		{
+			Boot(newPlayer: true);
+			Listener skeleton = Listen("HeroManager.heroItemChange03");
+			ShowNode("09");
+			Help("Pick an item for this connector.");
+			Click("itemBox");	// the gun
+			Assert.Equal("gun01", skeleton.heard.Last().getItem("heroItemLookUp").Value.String);
+			Help("Now give your item a colour.");
+			Click("Colour");
+			Click("colourButtonOverlay", 9);	// the one colour the tutorial offers
+			Assert.Equal(9, skeleton.heard.Last().getItem("colorSlot").Value.Int);
+			Click("Back");
+			Help("Now turn your item the way you want it.");
+			Click("Rotate");
+			Click("flipBtn");
+			Click("Back");
+			Help("Your hero is ready. Go!");
+			TestGame.FramesUntil(() => Player.HasCompletedTutorials);
+			Assert.False(Player.IsPlayerDoingTutorial);
+			Assert.Contains(EngineHost.Drawn, r => r.kind == "label" && r.style == "contBtn");	// the forward button emphasised
+		}
+
+		// the help message shows; its OK sends it away
+		static void Help(string text)
+		{
+			TestGame.FramesUntil(() => Drawn(text));
+			Click("OK");
+			TestGame.FramesUntil(() => !FacadeManager.screenFacade.isHelpDialogShowing());
+		}
+
+		// a new player's hero select: the welcome and the right arrow alone; once the carousel has turned, its help unlocks Modify
+		[Fact]
+		public void HeroSelectTutorialTurnsTheCarouselThenUnlocksModify()
+		{
+			Boot(newPlayer: true);
+			Listener carousel = Listen("HeroFactory.nextHeroSelect", "HeroFactory.prevHeroSelect");
+			Dispatch("HeroFactory.showHeroSelect");
+			Help("Welcome to the Hero Factory! Turn the carousel to meet your heroes.");
+			Click("<");
+			Click("Modify");
+			Assert.False(carousel.Heard("prevHeroSelect"));
+			Assert.False(Visible(EScreenType.HERO_MANAGER));
+			Click(">");
+			Assert.True(carousel.Heard("nextHeroSelect"));
+			Dispatch("HeroFactory.charSelTutorial2");	// as the carousel sends once it has turned
+			Help("Good. Now modify your hero.");
+			Click("Modify");
+			TestGame.FramesUntil(() => Visible(EScreenType.HERO_MANAGER));
 		}
 
 		[Fact]

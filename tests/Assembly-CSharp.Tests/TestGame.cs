@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -16,8 +17,13 @@ namespace GameTests
 		public static readonly List<string> Log = new List<string>();
 		static TestGame() { EngineHost.Log += (type, text) => Log.Add(type + ": " + text); }
 
-		// statePort: where the state service is looked for (a port with nothing on it when none is given)
-		public static KickStart Boot(int statePort = 0)
+		// a returning player's saved game, an overlay of the player data as the game saves it: the tutorials done
+		const string ReturningPlayer = "<HERO_FACTORY_BREAKOUT><overlay overlayType=\"override\" path=\"\"/><unnamedTreeItem><facades><dataFacade><persistantDataFacade><playerDataFacade>"
+			+ "<isPlayerDoingTutorial value=\"false\"/><hasCompletedTutorials value=\"true\"/></playerDataFacade></persistantDataFacade></dataFacade></facades></unnamedTreeItem></HERO_FACTORY_BREAKOUT>";
+
+		// statePort: where the state service is looked for (a port with nothing on it when none is given);
+		// a returning player's save is loaded after the data, a new player boots from the data alone
+		public static KickStart Boot(int statePort = 0, bool newPlayer = false)
 		{
 			EngineHost.Reset();
 			Log.Clear();
@@ -32,6 +38,7 @@ namespace GameTests
 			string port = (statePort == 0 ? FreePort() : statePort).ToString();
 			for (int i = 0; i < kickStart.xmls.Length; i++)
 				kickStart.xmls[i] = new TextAsset(kickStart.xmls[i].name, kickStart.xmls[i].text.Replace("127.0.0.1:8642", "127.0.0.1:" + port));
+			if (!newPlayer) kickStart.xmls = kickStart.xmls.Append(new TextAsset("save", ReturningPlayer)).ToArray();
 			FramesUntil(() => FacadeManager.screenFacade != null && FacadeManager.gameSceneFacade.currentSceneId == "HeroFactory" && Application.loadedLevelName == "HeroFactory");
 			return kickStart;
 		}
