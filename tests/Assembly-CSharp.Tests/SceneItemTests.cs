@@ -726,7 +726,7 @@ namespace GameTests
 			player.GetComponent<ThirdPersonController>().DisableController();
 			Data("events.CommonGame.helpPopUp.helpId").Value.String = "HF_intro_tryBlastingWallNow";
 			Dispatch("CommonGame.helpPopUp");
-			Assert.True(Within(3f, () => FacadeManager.screenFacade.isHelpDialogShowing()));
+			Assert.True(Within(3f, () => Shown("Now try blasting the wall with your upgraded gun.")));
 			Dismiss();
 			EngineHost.Frames(2);
 			Assert.True(player.GetComponent<Targetable>().isActiveTarget);

@@ -234,6 +234,7 @@ namespace GameTests
 			Data("events.RD.showPopUp.heroItemId").Value.String = "gun01";
 			Dispatch("RD.showPopUp");
 			Help("Research upgrades an item for hero points.");
+			Assert.Contains(EngineHost.Drawn, r => r.kind == "label" && r.style == "rndConfirmBtn");	// Research emphasised
 			Click("Research");
 			Assert.True(rnd.slotIsResearching(0));
 			Assert.True(Points.currentHeroPoints < 100);
