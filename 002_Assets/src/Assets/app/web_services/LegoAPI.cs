@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Security;
 using System.Xml;
 using ZALVITIA.application;
 using ZALVITIA.events;
@@ -52,7 +51,7 @@ public class LegoAPI
 		GameObject go = new GameObject();
 		UnityUrlRequest request = go.AddComponent<UnityUrlRequest>();
 		request.Envelope = new SOAPEnvelope("savegame", ApplicationSettings.STATESERVICE_SOAP_METHOD_XMLNS);
-		request.Envelope.SendParams["saveData"] = SecurityElement.Escape(FacadeManager.Instance.stringFromXML(saveXml));
+		request.Envelope.SendParams["saveData"] = FacadeManager.Instance.stringFromXML(saveXml);
 		request.CallSuccess += delegate(StateServiceEventData eData) {
 			if (onSaved != null) onSaved();
 			Object.Destroy(go);

@@ -107,7 +107,7 @@ namespace ZALVITIA.net.request._base
 			return "</"+element+">";
 		}
 		private string TagElement(string element, string value){
-			return Tag(element) + value + TagEnd(element);
+			return Tag(element) + System.Security.SecurityElement.Escape(value) + TagEnd(element);
 		}
 	}
 }
