@@ -82,6 +82,7 @@ public class ChildTrigger : MonoBehaviour
                     timesCanBeTriggered = 1;
                 }
                 break;
+            case "Deactivate":
             case "Dectivate":
                 isEnabled = false;
                 break;
