@@ -49,6 +49,7 @@ public class HitAreaEventTrigger : MonoBehaviour
                isEnabled = true;
                break;
             case "Dectivate":
+            case "Deactivate":
                isEnabled = false;
                break;
 		}
