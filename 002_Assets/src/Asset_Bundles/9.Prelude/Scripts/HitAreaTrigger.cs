@@ -74,6 +74,7 @@ public class HitAreaTrigger : MonoBehaviour
             case "Activate":
                isEnabled = true;
                break;
+            case "Deactivate":
             case "Dectivate":
                isEnabled = false;
                break;
