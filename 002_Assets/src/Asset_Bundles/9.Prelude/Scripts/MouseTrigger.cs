@@ -36,6 +36,7 @@ public class MouseTrigger : MonoBehaviour
                 isEnabled = true;
                 break;
             case "Dectivate":
+            case "Deactivate":
                 isEnabled = false;
                 break;
         }
