@@ -17,7 +17,9 @@ public class MeleeTrigger : MonoBehaviour, IMeleeTarget
 	// Use this for initialization
 	void Start () 
 	{
-		Targetable targetable = gameObject.GetComponent<Targetable>() ?? gameObject.AddComponent<Targetable>();
+		Targetable targetable = gameObject.GetComponent<Targetable>();
+		if (targetable == null)
+			targetable = gameObject.AddComponent<Targetable>();
 
 		targetable.isActiveTarget = isEnabled;
 		targetable.isVisibleTarget = false;
@@ -49,6 +51,9 @@ public class MeleeTrigger : MonoBehaviour, IMeleeTarget
                 isEnabled = false;
                 break;
         }
+        Targetable targetable = gameObject.GetComponent<Targetable>();
+        if (targetable != null)
+            targetable.isActiveTarget = isEnabled;
     }
 	public void HitByMeleeAttack(MeleeAttackInfo attackInfo) 
 	{
