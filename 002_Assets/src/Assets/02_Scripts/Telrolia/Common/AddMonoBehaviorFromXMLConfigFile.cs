@@ -89,7 +89,7 @@ public class TreeItemToMono : TreeItem
                 MethodInfo method = typeof(Value).GetMethod("GetValue");
                 MethodInfo generic = method.MakeGenericMethod(fieldType);
 
-                propertyInfo.SetValue(script, generic.Invoke(null, null), null);
+                propertyInfo.SetValue(script, generic.Invoke(propertyInfoTreeItem.Value, null), null);
                 if (Debug.isDebugBuild) Debug.Log("Field [" + propertyInfoTreeItem.getId() + "] was set on MonoBehavior script [" + scriptId + "]");
                 return true;
         }
@@ -107,7 +107,7 @@ public class TreeItemToMono : TreeItem
             return false;
         }
 
-        Type fieldType = fieldInfo.GetValue(script).GetType();
+        Type fieldType = fieldInfo.FieldType;
         TypeCode fieldTypeCode = Type.GetTypeCode(fieldType);
 
         switch (fieldTypeCode)
@@ -131,7 +131,7 @@ public class TreeItemToMono : TreeItem
             default:
                 MethodInfo method = typeof(Value).GetMethod("GetValue");
                 MethodInfo generic = method.MakeGenericMethod(fieldType);
-                fieldInfo.SetValue(script, generic.Invoke(null, null));
+                fieldInfo.SetValue(script, generic.Invoke(fieldInfoTreeItem.Value, null));
                 if (Debug.isDebugBuild) Debug.Log("Field [" + fieldInfoTreeItem.getId() + "] was set on MonoBehavior script [" + scriptId + "]");
                 return true;
         }
