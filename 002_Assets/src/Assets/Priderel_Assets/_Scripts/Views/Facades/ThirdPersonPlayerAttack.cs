@@ -795,7 +795,7 @@ public class ThirdPersonPlayerAttack : MonoBehaviour, IProjectileTarget
 	
 	public void clearAllTargets()
 	{
-		if (haveTarget && currentTarget == null)
+		if (haveTarget)
 		{
 			SendMessage("TargetLost", SendMessageOptions.DontRequireReceiver);
 		}
