@@ -482,7 +482,7 @@ public class ThirdPersonController : MonoBehaviour, ICharacterMetrics, IControll
             h = Input.GetAxisRaw ("Horizontal");
             bool vZero = v > -float.Epsilon && v < float.Epsilon;
             bool hZero = h > float.Epsilon || h < -float.Epsilon;
-            bool moveActivity = vZero || hZero;
+            bool moveActivity = vZero && !hZero;
 
             // There is no reverse control. If there is backward input
             // force forward as long as there is lateral movement and movement from another
