@@ -521,6 +521,7 @@ public class GameItem_Thornraxx : BossController, IMeleeTarget, IProjectileTarge
 	private void StartAttacking(State fromState)
 	{
 		targetSpeed = 0;
+		attackTime = 0.0f;
 		
 		clawAttackAnim.normalizedTime = 0.0f;
 		stingAttackAnim.normalizedTime = 0.0f;
