@@ -97,7 +97,7 @@ public class PrefabReferenceSpawner : MonoBehaviour {
 			if(Debug.isDebugBuild) Debug.Log("AutoSpawn was disabled on: "+gameObject.name);
 		}
 		lastAutoSpawn = autoSpawn;
-		if (autoSpawn){
+		if (autoSpawn && spawnRatePerMinute > 0){
 			spawnTimer += Time.deltaTime;
 			if (spawnTimer > spawnDelay){
 				CalculateNewSpawnDelay();
