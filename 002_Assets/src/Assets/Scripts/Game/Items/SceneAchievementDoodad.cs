@@ -36,7 +36,7 @@ public class SceneAchievementDoodad : MonoBehaviour {
 					break;
 					
 				case ESADtimerAction.TIME_EQUALS_DURATION:
-					if(UnityEngine.Time.time != timerStartTime + timedAchievementDuration) return;
+					if(Mathf.Abs(UnityEngine.Time.time - (timerStartTime + timedAchievementDuration)) > UnityEngine.Time.deltaTime) return;
 					break;
 			}
 		}
