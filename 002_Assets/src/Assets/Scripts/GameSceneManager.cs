@@ -717,7 +717,7 @@ public class GameSceneManager : TreeItem
                 continue;
             }
 
-            if (gameItem.GetType().IsAssignableFrom(type))
+            if (type.IsAssignableFrom(gameItem.GetType()))
             {
                 gameItem.gameObject.SendMessage("OnSceneEvent", new GameSceneEvent(caller, eventType), SendMessageOptions.DontRequireReceiver);
             }
