@@ -198,7 +198,7 @@ namespace GameTests
 
 		static FieldInfo attackLocator = typeof(NPCController).GetField("attackLocator", BindingFlags.NonPublic | BindingFlags.Instance);
 
-		// Three visible henchmen: the crowd controller hands ring slots round the player to the nearest ones (all but the last),
+		// Three visible henchmen: the crowd controller hands ring slots round the player to the nearest ones, the last one too,
 		// who then make for their slot instead of the player.
 		[Fact]
 		public void CrowdGivesVisibleHenchmenRingSlotsRoundThePlayer()
@@ -209,7 +209,7 @@ namespace GameTests
 			Transform ring = player.transform.Find("EProot");
 			EngineHost.Wait(1.1f);
 			Transform[] slots = Array.ConvertAll(enemies, e => (Transform)attackLocator.GetValue(e));
-			Assert.Equal(2, Array.FindAll(slots, t => t != null).Length);
+			Assert.Equal(3, Array.FindAll(slots, t => t != null).Length);
 			Vector3[] positions = Array.ConvertAll(enemies, e => e.transform.position);
 			EngineHost.Frame();
 			for (int i = 0; i < 3; i++)

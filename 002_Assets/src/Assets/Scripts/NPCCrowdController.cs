@@ -48,9 +48,9 @@ public class NPCCrowdController {
 			}
 			
 			// Figure out closest npcs for each node
-			for(int ringIndex = 0; ringIndex < enemyPositioning.RingCount && tempList.Count > 1; ringIndex++) {
+			for(int ringIndex = 0; ringIndex < enemyPositioning.RingCount && tempList.Count > 0; ringIndex++) {
 				int numberOfRingNodes = enemyPositioning.GetNumRingNodes(ringIndex);
-				for(int ringPositionIndex = 0; ringPositionIndex < numberOfRingNodes && tempList.Count > 1; ringPositionIndex++) {
+				for(int ringPositionIndex = 0; ringPositionIndex < numberOfRingNodes && tempList.Count > 0; ringPositionIndex++) {
 					
 					LinkedListNode<NPCController> currentNPCNode = tempList.First;
 					Transform nodeTransform = enemyPositioning.GetRingNodeTransform(ringIndex, ringPositionIndex);
