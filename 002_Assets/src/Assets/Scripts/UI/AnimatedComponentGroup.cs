@@ -240,6 +240,7 @@ public partial class AnimatedComponentGroup : ScriptableObject{
 		isAnimPaused = true;
 	}
 	public virtual void goToAndPlay(EAnimationState animToGoTo, int frame){
+		isAnimPaused = false;
 		switch(animToGoTo){
 		case EAnimationState.INTRO:
 			stripBox = introStripRect;
@@ -400,12 +401,12 @@ public partial class AnimatedComponentGroup : ScriptableObject{
 		string name = path.Pop();
 		foreach(ComponentGroup group in componentGroups){
 			if(group.name == name){ //path doesn't have to be valid this way
-				addRemoveEmphasisOn(path,doAdd);			
+				group.addRemoveEmphasisOn(path,doAdd);			
 			}
 		}
 		foreach(AnimatedComponentGroup group in animatedComponentGroups){
 			if(group.name == name){ //path doesn't have to be valid this way
-				addRemoveEmphasisOn(path,doAdd);
+				group.addRemoveEmphasisOn(path,doAdd);
 			}
 		}
 		foreach(ButtonSuperclass btn in buttons){
