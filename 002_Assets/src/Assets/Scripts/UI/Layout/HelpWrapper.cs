@@ -119,7 +119,10 @@ public class HelpWrapper : AnimatedComponentGroup
             TreeItem pipLevelItem = helpTreeItem.getItem("level");
             this.pipLevel = pipLevelItem == null ? -1 : pipLevelItem.Value.Int;
             titleTextLabel.containingBox = TITLE_TEXT_RECT_SHORT;
-            this.helpOkBtn.containingBox = OK_IMAGE_BUTTON_RECT;
+            if (!this.isQuestionMessage)
+            {
+                this.helpOkBtn.containingBox = OK_IMAGE_BUTTON_RECT;
+            }
             return;
         }
 
