@@ -607,7 +607,7 @@ namespace GameTests
 			{
 				player = Player(Vector3.zero);
 				jump = ActionArea("Ramp", EActionType.JUMP, 2, new Vector3(0, 0, 2));
-				climb = ActionArea("Ladder", EActionType.CLIMB, 1, new Vector3(50, 0, 0));
+				climb = ActionArea("Ladder", EActionType.CLIMB, 2, new Vector3(50, 0, 0));
 			});
 			GameItem_PlayerSkeleton skeleton = player.GetComponent<GameItem_PlayerSkeleton>();
 			GameItem_ActionArea area = jump.LastInstance.GetComponent<GameItem_ActionArea>();
@@ -627,9 +627,12 @@ namespace GameTests
 			Assert.Equal("foot01", message.getItem("itemId").Value.String);
 			Assert.Single(TestGame.Log, "Log: PLAYING CUTSCENE: LockedJumpCutScene");
 
+			Assert.True(climb.LastInstance.collider.enabled);	// the locked ladder blocks the way
 			skeleton.leftFootHeroItem.state.levelUp(skeleton.leftFootHeroItem.state.currentCharIndex);
 			SceneEvent(jump.gameObject, "Upgraded");
+			SceneEvent(climb.gameObject, "Upgraded");
 			Assert.True(area.isAbleToAction);
+			Assert.False(climb.LastInstance.collider.enabled);
 			jump.LastInstance.transform.Find("trigger").gameObject.SendMessage("OnTriggerEnter", player.GetComponent<CharacterController>());
 			EngineHost.Frame();
 			Assert.True(player.animation.IsPlaying("jump_horizontal"));

@@ -353,7 +353,9 @@ using UnityEngine;
 					
 					liveGameObject = (GameObject)Instantiate (isAbleToAction ? canAttackObject : cantAttackObject);
 					gItem = liveGameObject.AddComponent<GameItem_FaceTargetScript>();
-					shootTargetable = shootTarget.gameObject.GetComponent<Targetable>() ?? liveGameObject.AddComponent<Targetable>();
+					shootTargetable = shootTarget != null ? shootTarget.gameObject.GetComponent<Targetable>() : null;
+					if (shootTargetable == null)
+						shootTargetable = liveGameObject.AddComponent<Targetable>();
 					shootTargetable.isVisibleTarget = false;
 					shootTargetable.isActiveTarget = false;
 					gItem.target = cameraTransform;	
@@ -361,7 +363,9 @@ using UnityEngine;
 				case EActionType.MELEE:
 					liveGameObject = (GameObject)Instantiate (isAbleToAction ? canAttackObject : cantAttackObject);
 					gItem = liveGameObject.AddComponent<GameItem_FaceTargetScript>();
-					shootTargetable = shootTarget.gameObject.GetComponent<Targetable>() ?? liveGameObject.AddComponent<Targetable>();
+					shootTargetable = shootTarget != null ? shootTarget.gameObject.GetComponent<Targetable>() : null;
+					if (shootTargetable == null)
+						shootTargetable = liveGameObject.AddComponent<Targetable>();
 					shootTargetable.isVisibleTarget = false;
 					shootTargetable.isActiveTarget = false;
 					gItem.target = cameraTransform;	
@@ -529,7 +533,10 @@ using UnityEngine;
 					isActive = true;
 					break;
 				case "Upgraded":
-					determineifThePlayerCanDoThisAction();
+					initAbility();
+					if (isAbleToAction && livePopUp != null){
+						GameObject.Destroy(livePopUp);
+					}
 					break;
 			}
 		}
