@@ -17,17 +17,17 @@ public class GameItem_FaceTargetScript : GameItem {
 			Quaternion rotation = this.gameObject.transform.rotation;
 			this.gameObject.transform.LookAt(target);
 			if(dontChangeX || dontChangeY || dontChangeZ) {
-				Quaternion tempToBeLockedRotation = new Quaternion(0,0,0,0);
+				Vector3 tempToBeLockedRotation = this.gameObject.transform.eulerAngles;
 				if(dontChangeX) {
-					tempToBeLockedRotation.x = rotation.x;
+					tempToBeLockedRotation.x = rotation.eulerAngles.x;
 				}
 				if(dontChangeY) {
-					tempToBeLockedRotation.y = rotation.y;
+					tempToBeLockedRotation.y = rotation.eulerAngles.y;
 				}
 				if(dontChangeZ) {
-					tempToBeLockedRotation.z = rotation.z;
+					tempToBeLockedRotation.z = rotation.eulerAngles.z;
 				}
-				this.gameObject.transform.rotation = tempToBeLockedRotation;
+				this.gameObject.transform.rotation = Quaternion.Euler(tempToBeLockedRotation);
 				
 			}
 		}
