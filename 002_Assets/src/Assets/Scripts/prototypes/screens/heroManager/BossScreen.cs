@@ -46,7 +46,8 @@ public class BossScreen : ScreenSuperclass
 		hideScreen ();
 		Time.timeScale = 1.0f;
 		end = false;
-		timer.Enabled = false;
+		if(timer != null)
+			timer.Enabled = false;
 	}
 
 	public override void update (int elapsedTime)
