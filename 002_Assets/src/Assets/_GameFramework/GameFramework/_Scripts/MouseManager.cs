@@ -75,6 +75,7 @@ public class MouseManager : MonoBehaviour {
 					prev = pos;
 				else
 					speed += (pos - prev);
+				prev = pos;
 			}
 			
 			currentSpeed = new Vector2(speed.x / 4.0f, speed.y / 4.0f);
