@@ -50,12 +50,14 @@ public class XMLData : TreeItem {
 			{
 				paramsArray = (paramsArray[1] as string).Split('&');
 				
+				bool configFound = false;
 				foreach (string bootParam in paramsArray)
 				{
 					string[] paramValue = bootParam.Split('=');
 					switch (paramValue[0])
 					{
 					case "config":
+						configFound = true;
 						if ( paramValue[1][0] == '<' )
 						{
 							addXMLFromString( paramValue[1] );
@@ -68,6 +70,7 @@ public class XMLData : TreeItem {
 						break;
 					}
 				}
+				if (!configFound) init2();
 			}
 			else
 			{
