@@ -126,6 +126,7 @@ public class CutScene : TreeItem
         sceneEnumerator.Reset();
         sceneTimer = 0;
         sequenceFinished = false;
+        currentClip = null;
         NextEvent();
     }
 
@@ -174,7 +175,7 @@ public class CutScene : TreeItem
             sequenceFinished = true;
             sceneTimer = -1;
 
-            if( canLoop )
+            if( canLoop && currentClip != null )
             {
                 Play();
             }
@@ -1063,7 +1064,7 @@ public class HeroItemFacade : TreeItem, System.Collections.IEnumerable
         HeroItem heroItem = new HeroItem(heroItemComponent);
         heroItems.Add(heroItem.name, heroItem);
 
-        if(heroItem.validUsers[0] == "None")
+        if(heroItem.validUsers != null && heroItem.validUsers[0] == "None")
         {
             return;
         }
