@@ -181,12 +181,13 @@ public class ToolTips : TreeItem
     
     private void showToolTip(string key)
     {
-        if (isToolTipShowing)
+        string text = (debug3D || !toolTipLocalisations.ContainsKey(key)) ? key : toolTipLocalisations[key];
+        if (isToolTipShowing && text == textShown)
         {
             return;
         }
 		
-        textShown = debug3D ? key : toolTipLocalisations[key];
+        textShown = text;
         
         screenPos = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
         
