@@ -994,9 +994,10 @@ public class GameItem_ToxicReaper : BossController, IProjectileTarget
 			{
 				EnableController();
 				ChangeMode( AIMode.Attack, false );
+				stage2 = true;
+				ChangeState( State.Inactive );
 				ChangeState( State.Idle );
 				canSludge = true;
-				stage2 = true;
 				targetable.isActiveTarget = true;
 			}
 			break;
