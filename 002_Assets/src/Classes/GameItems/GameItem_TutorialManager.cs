@@ -138,7 +138,8 @@ public class GameItem_TutorialManager : GameItem
 		if(pdf.IsPlayerDoingTutorial != this.requiresTutorialTrue || this.isDone || other.gameObject.layer != FacadeManager.PLAYER_LAYER || this.activation != ActivationMethod.ON_COLLISION)
 			return;
 		
-		if( (conditionalCutScene == null || conditionalCutScene.HasPlayed) && (conditionalNotCutScene == null || !conditionalNotCutScene.HasPlayed) )
+		bool conditionMet = (conditionalCutScene == null || conditionalCutScene.HasPlayed) && (conditionalNotCutScene == null || !conditionalNotCutScene.HasPlayed);
+		if( conditionMet )
 		{	
 			if(doWaitFrame)
 			{
@@ -159,7 +160,8 @@ public class GameItem_TutorialManager : GameItem
 			}
 		}
 		
-		this.isDone = true; 
+		if(conditionMet)
+			this.isDone = true; 
 			
 	}
 }
