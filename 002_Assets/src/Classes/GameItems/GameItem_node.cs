@@ -271,7 +271,7 @@ public class GameItem_node : GameItem
         }
 		if(currentFadeDelay > 0)
 		{
-			currentFadeDelay -= Mathf.RoundToInt(Time.deltaTime * 100.0f);
+			currentFadeDelay -= Mathf.CeilToInt(Time.deltaTime * 100.0f);
 			return;
 		}
 		
