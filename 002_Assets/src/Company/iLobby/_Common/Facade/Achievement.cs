@@ -87,6 +87,9 @@ public class Achievement
 		if(relatedStats == null){
 			getRelatedStats();
 		} 
+		if(relatedStats == null){
+			return false;
+		}
 		foreach(RelatedStat rStat in relatedStats){
 			foreach (Statistic stat in rStat.relatedStats) {
 				if(statName == stat.StatKey){
