@@ -189,7 +189,8 @@ public class Avatar : TreeItem
 				}
 			}
 		}
-		averageItemLevel /= equippedNumber;
+		if (equippedNumber > 0)
+			averageItemLevel /= equippedNumber;
 		if (armourCount > 1) {
 			armour = (int)Mathf.Round ((float)armour / armourCount);
 			repair = (int)Mathf.Round (repair / armourCount);
