@@ -169,12 +169,16 @@ public class HelpPopUp : ScreenSuperclass {
                 if (zibCam == null) {
                     setZibCam();
 
-                    wrapper.zibTexture = makeNewZibTexture();
-                    zibCam.targetTexture = wrapper.zibTexture;
-                    wrapper.zibTexture.DiscardContents();
+                    if (zibCam != null) {
+                        wrapper.zibTexture = makeNewZibTexture();
+                        zibCam.targetTexture = wrapper.zibTexture;
+                        wrapper.zibTexture.DiscardContents();
+                    }
                 }
 
-                zib.animation.CrossFade(ZIB_ANIM_TALK);
+                if (zib != null) {
+                    zib.animation.CrossFade(ZIB_ANIM_TALK);
+                }
 
                 wrapper.moveAfter(HELP_OFF_SCREEN, MOVE_SPEED, new AnimatedComponentGroup.ReturnFunction(notificationFinished));
             }
@@ -185,7 +189,9 @@ public class HelpPopUp : ScreenSuperclass {
         float yLocation = -1;
         for (int i = 0; i < notificationsInProgress.Count; i++) {
             if (notificationsInProgress[i].isFinished) {
-                zib.animation.CrossFade(ZIB_ANIM_IDLE);                
+                if (zib != null) {
+                    zib.animation.CrossFade(ZIB_ANIM_IDLE);
+                }
                 yLocation = notificationsInProgress[i].containingBox.y;
                 if (!string.IsNullOrEmpty(notificationsInProgress[i].eventToSendOnCompleteId)) {
                     FacadeManager.Instance.publicDispatchEvent(notificationsInProgress[i].eventToSendOnCompleteId);
@@ -230,9 +236,11 @@ public class HelpPopUp : ScreenSuperclass {
 
                 if (zibCam == null) {
                     setZibCam();
-                    notificationsInProgress[i].zibTexture = makeNewZibTexture();
-                    zibCam.targetTexture = notificationsInProgress[i].zibTexture;
-                    notificationsInProgress[i].zibTexture.DiscardContents();
+                    if (zibCam != null) {
+                        notificationsInProgress[i].zibTexture = makeNewZibTexture();
+                        zibCam.targetTexture = notificationsInProgress[i].zibTexture;
+                        notificationsInProgress[i].zibTexture.DiscardContents();
+                    }
                 }
             }
         }
