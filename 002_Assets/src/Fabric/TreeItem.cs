@@ -419,6 +419,7 @@ public class TreeItem {
 	
 	//call this on a root node
 	public void Update() {
+		if (updateMethods == null) return;
 		foreach (UpdatePair pair in updateMethods) {
 			pair.methodToCall.Invoke(pair.itemToUpdate, new object[]{});
 		}
