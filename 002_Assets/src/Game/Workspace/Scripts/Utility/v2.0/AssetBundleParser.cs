@@ -43,7 +43,7 @@ public class AssetBundleParser : TreeItem
 				continue;
 			
 			bool isAnimation = false;
-			string objTypeName = obj.GetType().ToString().Split('.')[1];
+			string objTypeName = obj.GetType().Name;
 			if (objTypeName == "AnimationClip")
 			{
 				isAnimation = true;
