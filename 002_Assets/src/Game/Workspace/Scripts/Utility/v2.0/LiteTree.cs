@@ -75,6 +75,8 @@ public class Value
 	public void copyFieldsFrom(Value valueToCopyFrom, bool isDirty)
 	{
 		type = valueToCopyFrom.type;
+		_string = valueToCopyFrom._string;
+		dirtyString = valueToCopyFrom.dirtyString;
 		switch(type)
 		{
 			case EType.String : _string = valueToCopyFrom._string;break;
@@ -131,7 +133,7 @@ public class Value
 		{
 			switch(type)
 			{
-				case EType.TreeItem:	_string = _treeItem.getPath();break;
+				case EType.TreeItem:	_string = _treeItem == null ? string.Empty : _treeItem.getPath();break;
 				case EType.Bool:		_string = System.Convert.ToString(_bool);break;
 				case EType.Int:			_string = System.Convert.ToString(_int);break;
 				case EType.Float:		_string = System.Convert.ToString(_float);break;
@@ -139,10 +141,10 @@ public class Value
 				case EType.String:		break;	// already there - no need
 				case EType.Color:		
 					System.Text.StringBuilder sbc = new System.Text.StringBuilder();
-					sbc.Append((int)_vector4.x);sbc.Append(",");
-					sbc.Append((int)_vector4.y);sbc.Append(",");
-					sbc.Append((int)_vector4.z);sbc.Append(",");
-					sbc.Append((int)_vector4.w);
+					sbc.Append(Mathf.RoundToInt(_vector4.x * 255.0f));sbc.Append(",");
+					sbc.Append(Mathf.RoundToInt(_vector4.y * 255.0f));sbc.Append(",");
+					sbc.Append(Mathf.RoundToInt(_vector4.z * 255.0f));sbc.Append(",");
+					sbc.Append(Mathf.RoundToInt(_vector4.w * 255.0f));
 					_string = sbc.ToString();
 					break;
 				case EType.Vector3:
@@ -231,19 +233,19 @@ public class Value
 			{
 				case EType.Bool: 		return _bool;
 				case EType.Int: 		return _int != 0;
-				case EType.Float: 		return !(_float <= -float.Epsilon || _float >= float.Epsilon);
+				case EType.Float: 		return (_float <= -float.Epsilon || _float >= float.Epsilon);
 				case EType.TreeItem: 	return _treeItem != null;
 				case EType.Color: 	{
 					float sqrMagnitude = _vector4.sqrMagnitude;
-					return !(sqrMagnitude <= -float.Epsilon || sqrMagnitude >= float.Epsilon);
+					return (sqrMagnitude <= -float.Epsilon || sqrMagnitude >= float.Epsilon);
 				}
 				case EType.Vector2: {
 					float sqrMagnitude = _vector4.sqrMagnitude;
-					return !(sqrMagnitude <= -float.Epsilon || sqrMagnitude >= float.Epsilon);
+					return (sqrMagnitude <= -float.Epsilon || sqrMagnitude >= float.Epsilon);
 				}
 				case EType.Vector3: {
 					float sqrMagnitude = _vector4.sqrMagnitude;
-					return !(sqrMagnitude <= -float.Epsilon || sqrMagnitude >= float.Epsilon);
+					return (sqrMagnitude <= -float.Epsilon || sqrMagnitude >= float.Epsilon);
 				}
 				case EType.DateTime: 	return _datetime == DateTime.Now;
 				case EType.String: 		
@@ -602,7 +604,10 @@ public class Value
 				case EType.String: 		
 				{
 					string[] parts = ToString().Split(',');
-					_vector4 = new Vector4(float.Parse(parts[0]),float.Parse(parts[1]),float.Parse(parts[2]),0.0f);
+					float x, y, z;
+					if (parts.Length < 3 || !float.TryParse(parts[0], out x) || !float.TryParse(parts[1], out y) || !float.TryParse(parts[2], out z))
+						x = y = z = 0.0f;
+					_vector4 = new Vector4(x,y,z,0.0f);
 					Vector3 result;
 					
     				result.x = _vector4.x;
@@ -674,7 +679,10 @@ public class Value
 				case EType.String: 		
 				{
 					string[] parts = ToString().Split(',');
-					_vector4 = new Vector4(float.Parse(parts[0]),float.Parse(parts[1]),0.0f,0.0f);
+					float x, y;
+					if (parts.Length < 2 || !float.TryParse(parts[0], out x) || !float.TryParse(parts[1], out y))
+						x = y = 0.0f;
+					_vector4 = new Vector4(x,y,0.0f,0.0f);
 					Vector2 result;
 					
     				result.x = _vector4.x;
