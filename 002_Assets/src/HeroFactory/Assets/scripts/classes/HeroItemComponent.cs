@@ -157,7 +157,7 @@ public class HeroItemComponent : TreeItem
 		{
 			TreeItem conItem = getItem(con.name);
 		
-			if(conItem == null)
+			if(conItem == null || con.transform.childCount == 0)
 			{
 				continue;
 			}
