@@ -112,7 +112,7 @@ public class ResearchAndDevelopmentFacade : TreeItem, IResearchAndDevelopment {
 		if (slot < 0 || slot >= NUM_SLOTS || !researchSlots[slot].active)
 			return false;
 		
-		return getCurrentTime() >= researchSlots[slot].startTime;
+		return getSlotResearchSecondsRemaining(slot) <= 0;
 	}
 
 	public bool completeCurrentResearch(int slot) {
