@@ -76,6 +76,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
 
     private static float MELEE_DISTANCE = 2.0f;
     private static float MELEE_DAMAGE = 12.0f;
+    private static readonly float BASE_MELEE_DAMAGE = MELEE_DAMAGE;
     private static float MELEE_DAMAGE_TIME_INTERVAL = 0.7f;
     private static float MELEE_SPHERE_COLLIDER_RADIUS = 0.7f;
 
@@ -84,6 +85,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
     private static float PRE_JUMP_CROUCH_TIME = 0.5f;
     private static float POST_JUMP_CROUCH_TIME = 0.3f;
     private static float STOMP_DAMAGE = 12.0f;
+    private static readonly float BASE_STOMP_DAMAGE = STOMP_DAMAGE;
     private static float STOMP_SPHERE_COLLIDER_RADIUS = 2.7f;
 
     private CutSceneFacade cSF;
@@ -171,6 +173,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
 
     private static float GRENADE_DAMAGE_RADIUS = 5.0f;
     private static float GRENADE_DAMAGE = 10.0f;
+    private static readonly float BASE_GRENADE_DAMAGE = GRENADE_DAMAGE;
     private static float GRENADE_CHARGE_TIME = 1.5f;
     private static float GRENADE_FUSE_TIME = 5.0f;
 
@@ -325,9 +328,9 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
             damage = damage + (damage * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
         }
 
-        GRENADE_DAMAGE = GRENADE_DAMAGE + (GRENADE_DAMAGE * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
-        STOMP_DAMAGE = STOMP_DAMAGE + (STOMP_DAMAGE * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
-        MELEE_DAMAGE = MELEE_DAMAGE + (MELEE_DAMAGE * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
+        GRENADE_DAMAGE = BASE_GRENADE_DAMAGE + (BASE_GRENADE_DAMAGE * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
+        STOMP_DAMAGE = BASE_STOMP_DAMAGE + (BASE_STOMP_DAMAGE * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
+        MELEE_DAMAGE = BASE_MELEE_DAMAGE + (BASE_MELEE_DAMAGE * FacadeManager.dataFacade.persistantDataFacade.playerDataFacade.PlayerLevelBonusMultiplier);
 
         TreeItem motionItem = enemyItem.getItem("motion");
 		if (motionItem != null) {
