@@ -69,6 +69,7 @@ public class ProjectileTrigger : MonoBehaviour, IProjectileTarget {
 				Activate();
 				break;
 			
+			case "Deactivate":
 			case "Dectivate":
 				Deactivate();
 				break;
