@@ -141,6 +141,7 @@ class AnimState : IEnumerable
     }
 
     public void Select(string name) {
+        if(!active) return;
         int pos = 0;
 	    int hash = name.GetHashCode();
         foreach(TreeItem child in anims) {
@@ -196,7 +197,7 @@ class AnimState : IEnumerable
     }
 
     public IEnumerator GetEnumerator() {
-	    if(anims == null) return null;
+	    if(anims == null) return new TreeItem[0].GetEnumerator();
 
 	    return anims.GetEnumerator();
     }
