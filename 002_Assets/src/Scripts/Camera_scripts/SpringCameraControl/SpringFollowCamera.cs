@@ -143,6 +143,7 @@ public class SpringFollowCamera : MonoBehaviour, ICameraScript {
 			Debug.LogError("Cannot transition to a null camera!");
 		}
 		movingEndCam = toCamera;
+		disablePosRotTrans = false;
 		doRotation = ! positionOnly; // The idle camera doesn't rotate, only translates
 		startCam.fov = camera.fieldOfView;
 		startCam.rotation = camera.transform.rotation;
@@ -661,7 +662,7 @@ public class SpringFollowCamera : MonoBehaviour, ICameraScript {
 		a = Mathf.Repeat(a, 360);
 		b = Mathf.Repeat(b, 360);
 		
-		return Mathf.Abs(b - a);
+		return Mathf.Abs(Mathf.DeltaAngle(a, b));
 	}
 	
 	public void Teleport(Vector3 position, Quaternion rotation) {
