@@ -17,7 +17,9 @@ public class ControllerManager
 		int controllerCount = 0;
 
 		foreach(Object gameObject in objects) {
-			ControllerProvider productionInput = ((GameObject)gameObject).GetComponent(typeof(ControllerProvider)) as ControllerProvider;
+			Component component = gameObject as Component;
+			GameObject owner = component != null ? component.gameObject : gameObject as GameObject;
+			ControllerProvider productionInput = owner != null ? owner.GetComponent(typeof(ControllerProvider)) as ControllerProvider : null;
 			if(productionInput != null) {
 				controllers[controllerCount++] = productionInput;
 			}
