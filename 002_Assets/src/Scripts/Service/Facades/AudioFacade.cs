@@ -124,7 +124,10 @@ public class AudioFacade : TreeItem
 	{
 		volume = Mathf.Min(1, Mathf.Max(0.02f, volume));
 		musicVolumeTreeItem.Value.Float = volume;
-		primaryMusicSource.volume = volume;
+		if (primaryMusicSource != null)
+		{
+			primaryMusicSource.volume = volume;
+		}
 	}
 	
 	private void setMute(bool isMute)
@@ -132,6 +135,10 @@ public class AudioFacade : TreeItem
 		muteTreeItem.Value.Bool = isMute;
 		isDecrementingMasterVolume = isMute;
 		isIncrementingMasteVolume = !isMute;
+		if (!isMute && primaryAudioListener != null)
+		{
+			primaryAudioListener.enabled = true;
+		}
 	}
 	
 	public void update()
@@ -406,7 +413,7 @@ public class AudioFacade : TreeItem
 	
 	public void PlaySFX(AudioClip sfx)
 	{
-		float volume = musicVolume == 0 ? 0 : 1 / musicVolume * sfxVolume;
+		float volume = primaryAudioSource.volume == 0 ? 0 : 1 / primaryAudioSource.volume * sfxVolume;
 		primaryAudioSource.PlayOneShot(sfx, volume);
 	}
 	
