@@ -16,7 +16,7 @@ public static class GuiHelper
 		if( _coloredLineTexture == null || _coloredLineColor != color )
 		{
 			_coloredLineColor = color;
-			_coloredLineTexture = new Texture2D( 1, 1 );
+			if( _coloredLineTexture == null ) _coloredLineTexture = new Texture2D( 1, 1 );
 			_coloredLineTexture.SetPixel( 0, 0, _coloredLineColor );
 			_coloredLineTexture.wrapMode = TextureWrapMode.Repeat;
 			_coloredLineTexture.Apply();
@@ -28,7 +28,7 @@ public static class GuiHelper
 	{
 		// Find angle
 		Vector2 diff = lineEnd - lineStart;
-		float angle = (180.0f / Mathf.PI) * Mathf.Atan( diff.y / diff.x );
+		float angle = ( diff.x == 0 && diff.y == 0 ) ? 0 : (180.0f / Mathf.PI) * Mathf.Atan( diff.y / diff.x );
 		if( diff.x < 0 )
 		{
 			angle += 180;
@@ -54,7 +54,7 @@ public static class GuiHelper
 	{
 		// Find angle
 		Vector2 diff = lineEnd - lineStart;
-		float angle = (180.0f / Mathf.PI) * Mathf.Atan( diff.y / diff.x );
+		float angle = ( diff.x == 0 && diff.y == 0 ) ? 0 : (180.0f / Mathf.PI) * Mathf.Atan( diff.y / diff.x );
 		if( diff.x < 0 )
 		{
 			angle += 180;
