@@ -171,7 +171,7 @@ public class GameItem_Spider : NPCController, IProjectileTarget
 		mode = _mode;
 		
 		leavePath(); // force the creature back home when the mode changes - the pathing can make it look dumb sometimes
-		ChangeState(State.Inactive);
+		if (!Dead) ChangeState(State.Inactive);
 	}
 	
 	void Stop(State fromState)
