@@ -149,7 +149,7 @@ public class FacadeManager : TreeItem
 	public static void quit()
 	{
 		Time.timeScale = 1;
-		_webServiceFacade.quit();	
+		webServiceFacade.quit();	
 	}
 
 	public string stringFromXML(XmlDocument xmlDoc)
