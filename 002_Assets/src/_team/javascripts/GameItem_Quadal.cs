@@ -131,7 +131,7 @@ public class GameItem_Quadal : GameItem {
 			moveDirection = new Vector3(movement.normalized.x,0, movement.normalized.z);
 		
 			if(this.doLookWhereYourGoing){
-				transform.rotation = Quaternion.LookRotation(moveDirection);
+				if(moveDirection != Vector3.zero) transform.rotation = Quaternion.LookRotation(moveDirection);
 			}
 			else if(this.doMatchTargetRotation){
 				transform.rotation = Quaternion.Lerp(startRot, targetRot, lerp);
