@@ -139,7 +139,7 @@ public class Impact
 
                     foreach (TreeItem scrpItItem in lowEntry.scriptsTreeItem.items)
                     {
-                        TreeItem otherSciptItItem = me.scriptsTreeItem.getItem(scrpItItem.getId());
+                        TreeItem otherSciptItItem = me.scriptsTreeItem == null ? null : me.scriptsTreeItem.getItem(scrpItItem.getId());
 
                         if (otherSciptItItem != null)
                         {
@@ -156,10 +156,15 @@ public class Impact
                 return lowEntry;
             }
             else
+            {
                 lowEntry = me.clone();
+                if (me.statLevel > level)
+                    break;
+            }
 
         }
 
+        lowEntry.statLevel = level;
         return lowEntry;
     }
 
