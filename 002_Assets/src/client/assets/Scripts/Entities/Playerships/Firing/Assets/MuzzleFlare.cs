@@ -177,6 +177,7 @@ public class MuzzleFlare
 
         }
 
+        lowEntry.statLevel = level;
         return lowEntry;
     }
 }
