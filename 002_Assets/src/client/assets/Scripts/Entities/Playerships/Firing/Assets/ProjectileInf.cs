@@ -198,6 +198,7 @@ public class ProjectileInf
 
         }
 
+        lowEntry.statLevel = level;
         return lowEntry;
     }
 }
