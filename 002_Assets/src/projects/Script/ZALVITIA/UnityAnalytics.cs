@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Sends analytics calls through a PHP server proxy
@@ -63,6 +64,6 @@ public class UnityAnalytics {
 
     public void HeatMap(string group, double x, double y, double z) {
 
-        DoPost("HEATMAP_" + group + "|" + x + "," + y + "," + z);
+        DoPost("HEATMAP_" + group + "|" + x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture) + "," + z.ToString(CultureInfo.InvariantCulture));
     }
 }
