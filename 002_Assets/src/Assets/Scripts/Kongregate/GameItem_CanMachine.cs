@@ -99,6 +99,7 @@ public class GameItem_CanMachine : MonoBehaviour
 		case "Activate":
 			isEnabled = true;
 			break;
+		case "Deactivate":
 		case "Dectivate":
 			isEnabled = false;
 			break;
