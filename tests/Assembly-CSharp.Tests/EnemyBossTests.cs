@@ -158,6 +158,12 @@ namespace GameTests
 			EngineHost.Wait(2f);
 			Assert.Equal(AIMode.Flee, enemy.mode);
 			Assert.True(enemy.sqrDistanceToTarget > distance);
+
+			// a dead henchman stays dead whatever mode a later scene event gives it
+			enemy.HitByProjectile(Shot(100f));
+			TestGame.FramesUntil(() => enemyState.GetValue(enemy).ToString() == "Dead");
+			FacadeManager.gameSceneFacade.triggerGameSceneEvent(null, "Attack", new GameObject[] { go });
+			TestGame.FramesUntil(() => enemy == null);
 		}
 
 		static FieldInfo enemyState = typeof(GameItem_Enemy).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance);

@@ -201,7 +201,7 @@ public class GameItem_Enemy : NPCController
 		mode = _mode;
 		leavePath();
 		
-		ChangeState(State.Inactive);
+		if (!Dead) ChangeState(State.Inactive);
 	}
 
 	void Stop(State fromState)
@@ -796,7 +796,7 @@ public class GameItem_Enemy : NPCController
 			break;
 		case "Attack":
 			ChangeMode(AIMode.Attack);
-			ChangeState(State.Idle);
+			if (!Dead) ChangeState(State.Idle);
 			patrolWhenIdle=true;
 			break;
 		case "Defend":
