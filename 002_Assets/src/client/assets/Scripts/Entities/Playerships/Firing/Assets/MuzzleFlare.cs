@@ -173,6 +173,8 @@ public class MuzzleFlare
             else
             {
                 lowEntry = me.clone();
+                if (me.statLevel > level)
+                    break;
             }
 
         }

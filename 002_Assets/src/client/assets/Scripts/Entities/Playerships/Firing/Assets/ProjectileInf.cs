@@ -194,7 +194,11 @@ public class ProjectileInf
                 return lowEntry;
             }
             else
+            {
                 lowEntry = me.clone();
+                if (me.statLevel > level)
+                    break;
+            }
 
         }
 
