@@ -481,16 +481,16 @@ public class ThirdPersonController : MonoBehaviour, ICharacterMetrics, IControll
 		    v = Input.GetAxisRaw ("Vertical");
             h = Input.GetAxisRaw ("Horizontal");
             bool vZero = v > -float.Epsilon && v < float.Epsilon;
-            bool hZero = h > float.Epsilon || h < -float.Epsilon;
-            bool moveActivity = vZero && !hZero;
+            bool hNonZero = h > float.Epsilon || h < -float.Epsilon;
+            bool controlsReleased = vZero && !hNonZero;
 
             // There is no reverse control. If there is backward input
             // force forward as long as there is lateral movement and movement from another
             // angle
-            if(vZero && !hZero) {
+            if(vZero && !hNonZero) {
                 controlRotation = ControlRotation.None;
             }
-            if(!vZero && hZero && controlRotation == ControlRotation.R180 
+            if(!vZero && hNonZero && controlRotation == ControlRotation.R180 
                    && temporaryForwardControlUntilRelease.HasValue) {
                 controlRotation = ControlRotation.R270;
             }
@@ -501,7 +501,7 @@ public class ThirdPersonController : MonoBehaviour, ICharacterMetrics, IControll
 
             // Take input relative to the 'forced' vector, otherwise use camera vector.
             if(temporaryForwardControlUntilRelease.HasValue) {
-                if(moveActivity) {
+                if(controlsReleased) {
                     temporaryForwardControlUntilRelease = null;
                 } else {
                     forward = temporaryForwardControlUntilRelease.Value;
