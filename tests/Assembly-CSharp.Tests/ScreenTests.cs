@@ -594,6 +594,16 @@ namespace GameTests
 			Assert.False(Visible(EScreenType.DEMO_SCREEN));
 		}
 
+		// the debug selection grid closes the groups it opens, on the frame a click changes its cell and on the frames it does not
+		[Fact]
+		public void DebugSelectionGridKeepsItsGroupsBalanced()
+		{
+			Boot();
+			new GameObject("GUITest").AddComponent<GUITest>();
+			Click("Grid 4");
+			Assert.DoesNotContain(TestGame.Log, line => line.Contains("GUI Error"));
+		}
+
 		[Fact]
 		public void HeroSelectBarsShowTheSelectedHerosStats()
 		{

@@ -29,8 +29,8 @@ public class GUITest : MonoBehaviour
 		if(lastSelGrid != selGridInt)
 		{
 			GUI.BeginGroup(new Rect(0,0,60,60),string.Empty, "cladding1");
+			GUI.EndGroup();
 		}
-		GUI.EndGroup();
 		GUI.EndGroup();
 	}
 	
