@@ -171,14 +171,14 @@ namespace GameTests
 			Assert.Equal(50, Points.currentHeroPoints);
 		}
 
-		// the splash holds the game still for 2 s of real time; then it goes, and the screens that do so show the HUD and send the resume
+		// the splash holds the game still for 2 s of real time; then it goes, shows the HUD and sends the resume
 		[Theory]
-		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM, true, true)]
-		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE, true, true)]
-		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER, false, false)]
-		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX, true, true)]
-		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE, true, false)]
-		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type, bool hud, bool resume)
+		[InlineData("Black Phantom", EScreenType.BOSS_SCREEN_BLACK_PHANTOM)]
+		[InlineData("Jawblade", EScreenType.BOSS_SCREEN_JAWBLADE)]
+		[InlineData("Toxic Reaper", EScreenType.BOSS_SCREEN_TOXIC_REAPER)]
+		[InlineData("Thornraxx", EScreenType.BOSS_SCREEN_THORNRAXX)]
+		[InlineData("Splitface", EScreenType.BOSS_SCREEN_SPLITFACE)]
+		public void BossSplashPausesTheGameForItsTime(string boss, EScreenType type)
 		{
 			Boot();
 			Listener listener = Listen("CommonGame.resumeAfterBossScreen");
@@ -190,9 +190,8 @@ namespace GameTests
 			TestGame.FramesUntil(() => Time.timeScale == 1f);
 			Assert.InRange(paused.Elapsed.TotalSeconds, 1.9, 4);
 			TestGame.FramesUntil(() => !Visible(type));
-			Assert.Equal(hud, Visible(EScreenType.HUD_SCREEN));
-			Assert.Equal(resume, listener.Heard("resumeAfterBossScreen"));
-			if (!hud) return;
+			Assert.True(Visible(EScreenType.HUD_SCREEN));
+			Assert.True(listener.Heard("resumeAfterBossScreen"));
 			Click("Pause");	// the HUD's pause button
 			Assert.True(Visible(EScreenType.PAUSE_SCREEN));
 		}

@@ -118,6 +118,8 @@ public class BossScreenToxicReapa : BossScreen
 			Debug.Log( "Boss Screen complete" );
 		}
 		
+		FacadeManager.screenFacade.showScreen(EScreenType.HUD_SCREEN);
+		FacadeManager.Instance.publicDispatchEvent("CommonGame.resumeAfterBossScreen");
 		
 		base.hideScreen();
 	}

@@ -83,6 +83,7 @@ public class BossScreen : ScreenSuperclass
 			Debug.Log("Boss Screen NAVIGATE");
 
 		FacadeManager.screenFacade.showScreen(EScreenType.HUD_SCREEN);
+		FacadeManager.Instance.publicDispatchEvent("CommonGame.resumeAfterBossScreen");
 		base.hideScreen ();
 	}
 }
