@@ -338,6 +338,7 @@ namespace GameTests
 			});
 			EngineHost.Frames(5);
 			Assert.Equal(GameItem_SplitFace.State.Inactive, boss.state);
+			Assert.Equal(WrapMode.Loop, boss.animation["fight_idle"].wrapMode);	// its idle loops
 			Dispatch("facades.gameSceneFacade.gameSceneManager.objects.BossSummoner_SplitFace", "move", "targetReference", "SplitFaceMark_01:GameItem", "moveTime", "1");
 			TestGame.FramesUntil(() => boss.state == GameItem_SplitFace.State.Inactive);
 			Assert.True(Vector3.Distance(new Vector3(3f, 0f, 8f), boss.transform.position) < 0.5f, "moved to " + boss.transform.position);

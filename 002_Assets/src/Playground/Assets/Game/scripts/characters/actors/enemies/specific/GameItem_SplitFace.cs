@@ -44,6 +44,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
     private static string ANIM_NAME_DEATH = "death_03";
     private static string ANIM_NAME_JUMP = "jump";
     private static string ANIM_NAME_IDLE = "fight_idle";
+    private static string ANIM_NAME_HIT_REACTION = "hit_reaction";
     private static string ANIM_NAME_CUFFABLE = "dizzy_idle";
     private static string ANIM_NAME_CUFFED = "cuffed";
     private static string ANIM_NAME_STAND_UP = "splitface_stand";
@@ -494,7 +495,7 @@ public class GameItem_SplitFace : BossController, IProjectileTarget {
     private void InitAnimations() {
         walk = animation[ANIM_NAME_WALK];
         run = animation[ANIM_NAME_RUN];
-        hitReaction = animation[ANIM_NAME_IDLE];
+        hitReaction = animation[ANIM_NAME_HIT_REACTION];
         jump = animation[ANIM_NAME_JUMP];
         death = animation[ANIM_NAME_DEATH];
         cuffableAnim = animation[ANIM_NAME_CUFFABLE];
