@@ -263,9 +263,9 @@ public class GameItem_CharacterCarousel : GameItem, IHeroFactoryArea {
 		
 		ClearHeroScreenName();
 		
-		heroToChangeTo = NextNext;
-		
 		currentHero = (currentHero + 1) % numHeroes;
+		
+		heroToChangeTo = PrevPrev;
 		
 		rotating = true;
 		rotateTimer = 0.0f;
@@ -281,9 +281,9 @@ public class GameItem_CharacterCarousel : GameItem, IHeroFactoryArea {
 		
 		ClearHeroScreenName();
 		
-		heroToChangeTo = PrevPrev;
-		
 		currentHero = (currentHero + numHeroes - 1) % numHeroes;
+		
+		heroToChangeTo = NextNext;
 		
 		rotating = true;
 		rotateTimer = 0.0f;

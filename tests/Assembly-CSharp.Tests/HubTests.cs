@@ -167,10 +167,16 @@ namespace GameTests
 			Assert.Equal(0f, area.mainLight.intensity);
 		}
 
-		[Fact]
-		public void CarouselOpensHeroSelectSkipsRotateThePivotWriteTheHeroAndLeaveWithTheChosenSkeleton()
+		// with the shipped roster of five, and one of four: the stand that comes round takes the hero two along from the new one
+		[Theory]
+		[InlineData(null, "Breez", "Surge")]
+		[InlineData("Breez", "Surge", "Evo")]
+		public void CarouselOpensHeroSelectSkipsRotateThePivotWriteTheHeroAndLeaveWithTheChosenSkeleton(string dropped, string last, string comesBack)
 		{
-			Boot();
+			Action<string> drop = level => FacadeManager.dataFacade.getItem("persistantDataFacade.playerDataFacade.avatarDataFacade").removeItem(dropped);
+			if (dropped != null) EngineHost.LevelLoading += drop;
+			try { Boot(); }
+			finally { EngineHost.LevelLoading -= drop; }
 			Transform pivot = Find(controller.heroSelectArea, "Area/CharacterCarousel_Main/Carousel Pivot");
 			Enter(Area(controller.heroSelectArea), player);
 			Assert.True(Visible(EScreenType.CAROSEL_SCREEN_ENTRY_BAR));
@@ -185,15 +191,17 @@ namespace GameTests
 			Assert.Equal("Furno", Data("persistantDataFacade.playerDataFacade.currentHero"));
 			Assert.Equal("02", Data("persistantDataFacade.playerDataFacade.currentSkeleton"));
 			Assert.True(Drawn("FURNO"));
+			Assert.Equal("Surge", Item<GameItem_PlayerSkeleton>("PlayerSkeleton_05").currentHero);
 
 			Dispatch("HeroFactory.prevHeroSelect");
 			EngineHost.Wait(2.1f);
+			Assert.Equal(comesBack, Item<GameItem_PlayerSkeleton>("PlayerSkeleton_05").currentHero);
 			Dispatch("HeroFactory.prevHeroSelect");
 			EngineHost.Wait(2.1f);
 			Assert.Equal(349f, pivot.eulerAngles.y, 2);
-			Assert.Equal("Breez", Data("persistantDataFacade.playerDataFacade.currentHero"));
+			Assert.Equal(last, Data("persistantDataFacade.playerDataFacade.currentHero"));
 			Assert.Equal("04", Data("persistantDataFacade.playerDataFacade.currentSkeleton"));
-			Assert.True(Drawn("BREEZ"));
+			Assert.True(Drawn(last.ToUpper()));
 
 			Dispatch("HeroFactory.deactivateCurrentArea");
 			GameObject chosen = GameObject.Find("PlayerSkeleton_04");
